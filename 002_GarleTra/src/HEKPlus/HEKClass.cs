@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using GarleTra.Host;
-using HEKMapProtector;
 using GarleTra.Interfaces;
-using GarleTra.HEKPlus.HEKPlusPluginCore;
 using GarleTra.HEKPlus.Exceptions;
 
 namespace HEKPlus
