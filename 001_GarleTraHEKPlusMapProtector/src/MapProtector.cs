@@ -50,7 +50,7 @@ namespace GarleTra.HEKPlus.MapProtector
 		{
 			if (m != null)
 			{
-				if (m.Version != 0x261)
+				if (m.Version != MapVersion.Custom)
 				{
 					MessageBox.Show("Map must be a Halo CE Map");
 					return false;
@@ -65,7 +65,7 @@ namespace GarleTra.HEKPlus.MapProtector
 				m = new Map();
 				if(m.OpenMap(fn))
 				{
-					if (m.Version != 0x261)
+					if (m.Version != MapVersion.Custom)
 					{
 						MessageBox.Show("Map must be a Halo CE Map");
 						m.CloseMap();
