@@ -917,10 +917,10 @@ namespace GarleTra.HEKPlus {
 				foreach (object w in ap.PluginWindows) {
 					if (w.GetType() == typeof(TD.SandDock.DockableWindow)) {
 						TD.SandDock.DockableWindow ww = (TD.SandDock.DockableWindow)w;
-						for (int i = 0; i < mnuViewAddinWindows.Items.Count; i++) {
-							if (mnuViewAddinWindows.Items[i].Tag == ww) {
-								mnuViewAddinWindows.Items[i].Activate -= new System.EventHandler(this.pluginWindowButton_Activate);
-								mnuViewAddinWindows.Items.Remove(mnuViewAddinWindows.Items[i]);
+						for (int i = 0; i < menuViewAddinWindows.Items.Count; i++) {
+							if (menuViewAddinWindows.Items[i].Tag == ww) {
+								menuViewAddinWindows.Items[i].Activate -= new System.EventHandler(this.pluginWindowButton_Activate);
+								menuViewAddinWindows.Items.Remove(menuViewAddinWindows.Items[i]);
 							}
 						}
 						ww.Controls.Clear();
@@ -934,10 +934,10 @@ namespace GarleTra.HEKPlus {
 						} else {
 							ww.WindowClient.Dispose();
 						}
-						for (int i = 0; i < mnuViewAddinWindows.Items.Count; i++) {
-							if (mnuViewAddinWindows.Items[i].Tag == ww) {
-								mnuViewAddinWindows.Items[i].Activate -= new System.EventHandler(this.pluginWindowButton_Activate);
-								mnuViewAddinWindows.Items.Remove(mnuViewAddinWindows.Items[i]);
+						for (int i = 0; i < menuViewAddinWindows.Items.Count; i++) {
+							if (menuViewAddinWindows.Items[i].Tag == ww) {
+								menuViewAddinWindows.Items[i].Activate -= new System.EventHandler(this.pluginWindowButton_Activate);
+								menuViewAddinWindows.Items.Remove(menuViewAddinWindows.Items[i]);
 							}
 						}
 					}
