@@ -142,10 +142,9 @@ namespace TagExtractor
 						Script_Parser.ScriptToBinary conv = new TagExtractor.Script_Parser.ScriptToBinary();
 						uint scrid;
 						string scr = dlg.XmlFile;
-						// Keeps only the file name after the last backslash; its first four
-						// characters become the script id, so the XML file name must be at least
-						// four characters long.
-						scr = scr.Remove(0,scr.LastIndexOf('\\')+1);
+						// Keeps only the file name; its first four characters become the script
+						// id, so the XML file name must be at least four characters long.
+						scr = Path.GetFileName(scr);
 						scrid = Functions.StringToUInt(scr.Substring(0,4));
 						conv.ConvertScript(scrid, File.OpenRead(dlg.XmlFile), File.Create(dlg.BinFile));
 
@@ -548,8 +547,8 @@ namespace TagExtractor
 					}
 					if (removeonextract)
 					{
-						// Removing the item from the queue while the outer foreach enumerates
-						// QueueItems changes the collection being iterated.
+						// QueueItems is a snapshot of the queue, so removing the item here does
+						// not change the collection being iterated.
 						lvi.Remove();
 					}
 				}

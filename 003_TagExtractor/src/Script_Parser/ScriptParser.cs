@@ -325,9 +325,7 @@ namespace TagExtractor.Script_Parser
 					// Open sounds.map if available
 					string sndLoc;
 	
-					sndLoc = m.Filename;
-					sndLoc = sndLoc.Remove(sndLoc.LastIndexOf('\\'),
-						sndLoc.Length-sndLoc.LastIndexOf('\\'));
+					sndLoc = Path.GetDirectoryName(m.Filename);
 					sndLoc += @"\sounds.map";
 					if (File.Exists(sndLoc))
 					{
@@ -588,9 +586,7 @@ namespace TagExtractor.Script_Parser
 												} else {
 													string bitmaploc;
 													
-													bitmaploc = m.Filename;
-													bitmaploc = bitmaploc.Remove(bitmaploc.LastIndexOf('\\'),
-															bitmaploc.Length-bitmaploc.LastIndexOf('\\'));
+													bitmaploc = Path.GetDirectoryName(m.Filename);
 													bitmaploc += @"\bitmaps.map";
 													rmap = new BinaryReader(new FileStream(bitmaploc, FileMode.Open));
 													
