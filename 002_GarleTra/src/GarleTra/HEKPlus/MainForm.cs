@@ -754,7 +754,7 @@ namespace GarleTra.HEKPlus {
 				for (int i = 0; i < Math.Min(count, mrudirectories.Count); i++) {
 					ApplicationSettings.LocalSettings.HEKPlusRegistryKey.SetValue("MRUItem" + i, (string)mrudirectories[i]);
 				}
-				Map = null;
+				Map = mpbMapBrowser.CurrentMap;
 			}
 			ShowMapBrowser();
 		}
