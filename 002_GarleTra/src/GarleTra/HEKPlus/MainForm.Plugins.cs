@@ -73,8 +73,14 @@ namespace GarleTra.HEKPlus {
 			BinaryReader br = new BinaryReader(new FileStream(file, FileMode.Open, FileAccess.Read));
 			for (int i = 0; i < 4; i++)
 				XYWH[i] = br.ReadInt32();
-			this.SetBounds(XYWH[0], XYWH[1], XYWH[2], XYWH[3]);
-			this.WindowState = (FormWindowState)Enum.Parse(typeof(FormWindowState), br.ReadString());
+			System.Drawing.Rectangle bounds = new System.Drawing.Rectangle(XYWH[0], XYWH[1], XYWH[2], XYWH[3]);
+			FormWindowState state = (FormWindowState)Enum.Parse(typeof(FormWindowState), br.ReadString());
+			// Applied once the form has loaded: Load scales the designed size (AutoScaleBaseSize),
+			// which must not scale the stored bounds again.
+			this.Load += delegate {
+				this.Bounds = bounds;
+				this.WindowState = state;
+			};
 			ApplicationSettings.LocalSettings.DockingHints = (TD.SandDock.DockingHints)Enum.Parse(typeof(TD.SandDock.DockingHints), br.ReadString());
 			ApplicationSettings.LocalSettings.DockingManager = (TD.SandDock.DockingManager)Enum.Parse(typeof(TD.SandDock.DockingManager), br.ReadString());
 			string renderer = br.ReadString();
