@@ -127,6 +127,19 @@ namespace HEKPlus.Tests
 		}
 
 		/// <summary>
+		/// Selects the Map Explorer's items with these texts and right-clicks them: the explorer's
+		/// context menu opens.
+		/// </summary>
+		public static ContextMenuStrip RightClick(MapBrowse b, params string[] texts)
+		{
+			ListView list = Field<ListView>(b, "lvwTags");
+			foreach (ListViewItem item in list.Items)
+				item.Selected = Array.IndexOf(texts, item.Text) >= 0;
+			Call(list, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+			return (ContextMenuStrip)typeof(TD.SandBar.ContextMenuBarItem).GetProperty("Strip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b.RClickContextMenu, null);
+		}
+
+		/// <summary>
 		/// Runs act, from a timer of this thread, on the first form (a modal dialog or message box
 		/// included) that the predicate accepts once it is shown.
 		/// </summary>

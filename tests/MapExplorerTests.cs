@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using GarleTra.HEKPlus;
@@ -90,7 +89,6 @@ namespace HEKPlus.Tests
 					f.OpenMap(TestMap.Write(Path.Combine(TestMap.Folder(), "a.map")));
 					MapBrowse b = f.MapBrowser;
 					ListViewEx list = Ui.Field<ListViewEx>(b, "lvwTags");
-					list.Items[0].Selected = true;
 					string[][] answers = {
 						new string[] { "ID", "Hex", TestMap.Id(3).ToString("X") },
 						new string[] { "Offset", "Decimal", TestMap.MetaOffset(1).ToString() },
@@ -99,8 +97,7 @@ namespace HEKPlus.Tests
 					StringBuilder message = new StringBuilder();
 					for (int i = 0; i < answers.Length; i++)
 					{
-						Ui.Call(list, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
-						ContextMenuStrip menu = (ContextMenuStrip)typeof(TD.SandBar.ContextMenuBarItem).GetProperty("Strip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b.RClickContextMenu, null);
+						ContextMenuStrip menu = Ui.RightClick(b, i == 0 ? "ui" : list.SelectedItems[0].Text);
 						Assert.Equal("&Go To...|-|Add to Extraction Queue|Extract To...", string.Join("|", MenuItems(menu)));
 						string[] answer = answers[i];
 						Ui.When(d => d is GotoDialog, d =>
