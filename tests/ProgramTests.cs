@@ -52,7 +52,8 @@ namespace HEKPlus.Tests
 
 		/// <summary>
 		/// Closing writes Layout.cfg and Plugins.lst; the next start reads back the bounds, the
-		/// renderer, the closed Output window and the plug-in turned off in the Add-in Manager.
+		/// renderer, the closed Output window and the plug-in turned off in the Add-in Manager,
+		/// which turns it on again.
 		/// </summary>
 		[Fact]
 		public void ClosingKeepsTheLayoutAndThePluginStateForTheNextStart()
@@ -82,6 +83,14 @@ namespace HEKPlus.Tests
 					PluginServices.AvailablePluginEx[] plugins = Ui.Field<PluginServices.AvailablePluginEx[]>(f, "Plugins");
 					Assert.False(plugins[0].PluginActive);
 					Assert.DoesNotContain("Tag Extraction Queue", Ui.MenuTexts(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "View", "Add-in Windows"));
+					Ui.When(d => d is global::HEKPlus.AddinManager, d =>
+					{
+						Ui.Find<CheckedListBox>(d).SetItemChecked(0, true);
+						d.DialogResult = DialogResult.OK;
+					});
+					Ui.Click(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "Tools", "Add-in Manager...");
+					Assert.True(plugins[0].PluginActive);
+					Assert.Contains("Tag Extraction Queue|", Ui.MenuTexts(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "View", "Add-in Windows"));
 				}
 				finally
 				{

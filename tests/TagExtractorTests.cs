@@ -32,15 +32,15 @@ namespace HEKPlus.Tests
 		}
 
 		/// <summary>
-		/// Opens the test map in a started program and chooses Extract To... on the items with
-		/// these texts in the folder that the path names, setting the dialog as given.
+		/// Opens the map in a started program and chooses Extract To... on the items with these
+		/// texts in the folder that the path names, setting the dialog as given.
 		/// </summary>
-		static void ExtractTo(string folder, bool recursive, bool originalFolders, string tagList, string[] tree, params string[] items)
+		static void ExtractTo(string map, string folder, bool recursive, bool originalFolders, string tagList, string[] tree, params string[] items)
 		{
 			MainForm f = App.Start();
 			try
 			{
-				f.OpenMap(TestMap.Write(Path.Combine(TestMap.Folder(), "a.map")));
+				f.OpenMap(map);
 				TreeView view = Ui.Field<TreeView>(f.MapBrowser, "tvwFolders");
 				foreach (string text in tree)
 				{
@@ -141,7 +141,7 @@ namespace HEKPlus.Tests
 			{
 				string folder = TestMap.Folder();
 				string list = Path.Combine(folder, "tags.txt");
-				ExtractTo(folder, true, true, list, new string[] { "ui", "shell" }, "strings");
+				ExtractTo(TestMap.Write(Path.Combine(folder, "a.map")), folder, true, true, list, new string[] { "ui", "shell" }, "strings");
 				byte[] tag = File.ReadAllBytes(Path.Combine(folder, "ui", "shell", "strings.tag_collection"));
 				Assert.Equal("tagc", Encoding.ASCII.GetString(tag, 36, 4));
 				Assert.Equal(new byte[] { 0, 1 }, Part(tag, 56, 2));
@@ -175,8 +175,32 @@ namespace HEKPlus.Tests
 			Run.In(() =>
 			{
 				string folder = TestMap.Folder();
-				ExtractTo(folder, false, false, null, new string[0], "ui");
+				ExtractTo(TestMap.Write(Path.Combine(TestMap.Folder(), "a.map")), folder, false, false, null, new string[0], "ui");
 				Assert.Equal(new string[] { "main_menu.unicode_string_list", "main_menu[1].unicode_string_list", "strings.tag_collection" }, Array.ConvertAll(Directory.GetFiles(folder), Path.GetFileName).OrderBy());
+			});
+		}
+
+		/// <summary>
+		/// A tag that cannot be converted (its block count is far too large) shows the error: OK goes on
+		/// with the other tags, Cancel stops. The second string list is converted first.
+		/// </summary>
+		[Fact]
+		public void AConversionErrorGoesOnOrStopsAsAnswered()
+		{
+			Run.In(() =>
+			{
+				foreach (DialogResult answer in new DialogResult[] { DialogResult.OK, DialogResult.Cancel })
+				{
+					string folder = TestMap.Folder();
+					string map = TestMap.Write(Path.Combine(folder, "a.map"));
+					byte[] data = File.ReadAllBytes(map);
+					BitConverter.GetBytes(int.MaxValue).CopyTo(data, TestMap.MetaOffset(3));
+					File.WriteAllBytes(map, data);
+					Ui.When(d => d.GetType().Name == "ConversionError", d => d.DialogResult = answer);
+					ExtractTo(map, folder, false, true, null, new string[0], "ui");
+					Assert.False(File.Exists(Path.Combine(folder, "ui", "hud", "main_menu.unicode_string_list")));
+					Assert.Equal(answer == DialogResult.OK, File.Exists(Path.Combine(folder, "ui", "shell", "strings.tag_collection")));
+				}
 			});
 		}
 
