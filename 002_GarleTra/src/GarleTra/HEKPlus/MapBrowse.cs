@@ -372,6 +372,8 @@ namespace GarleTra.HEKPlus
 				}
 				tvwFolders.Nodes.Add(root);
 				tvwFolders.Nodes.Add(groups);
+				// The folders were added below nodes not yet in the tree, which Sorted leaves alone.
+				tvwFolders.Sort();
 				root.Expand();
 				tvwFolders.SelectedNode = root;
 			}
