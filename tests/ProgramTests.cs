@@ -52,8 +52,8 @@ namespace HEKPlus.Tests
 
 		/// <summary>
 		/// Closing writes Layout.cfg and Plugins.lst; the next start reads back the bounds, the
-		/// renderer, the closed Output window and the plug-in turned off in the Add-in Manager,
-		/// which turns it on again.
+		/// renderer, the closed Output window (View opens it again) and the plug-in turned off in
+		/// the Add-in Manager, which turns it on again.
 		/// </summary>
 		[Fact]
 		public void ClosingKeepsTheLayoutAndThePluginStateForTheNextStart()
@@ -80,6 +80,8 @@ namespace HEKPlus.Tests
 					Assert.Equal(new System.Drawing.Rectangle(40, 30, 700, 500), f.Bounds);
 					Assert.IsType<TD.SandDock.Rendering.Office2003Renderer>(ApplicationSettings.LocalSettings.SandDockRenderer);
 					Assert.False(Ui.Field<TD.SandDock.DockableWindow>(f, "dcwOutput").Visible);
+					Ui.Click(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "View", "Output");
+					Assert.True(Ui.Field<TD.SandDock.DockableWindow>(f, "dcwOutput").Visible);
 					PluginServices.AvailablePluginEx[] plugins = Ui.Field<PluginServices.AvailablePluginEx[]>(f, "Plugins");
 					Assert.False(plugins[0].PluginActive);
 					Assert.DoesNotContain("Tag Extraction Queue", Ui.MenuTexts(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "View", "Add-in Windows"));
