@@ -2,7 +2,6 @@ using System;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using GarleTra.HEKPlus;
 using GarleTra.HEKPlus.Options;
@@ -163,7 +162,7 @@ namespace HEKPlus.Tests
 
 					TextBox output = Ui.Field<TextBox>(f, "txtOutput");
 					Assert.NotEqual("", output.Text);
-					ContextMenuStrip menu = (ContextMenuStrip)typeof(TD.SandBar.ContextMenuBarItem).GetProperty("Strip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Ui.Field<TD.SandBar.ContextMenuBarItem>(f, "ctxOutputMenu"), null);
+					ContextMenuStrip menu = Ui.Strip(Ui.Field<TD.SandBar.ContextMenuBarItem>(f, "ctxOutputMenu"));
 					menu.Show(output, new System.Drawing.Point(5, 5));
 					Assert.False(menu.Items[2].Enabled);
 					menu.Items[0].PerformClick();

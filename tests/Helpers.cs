@@ -136,7 +136,15 @@ namespace HEKPlus.Tests
 			foreach (ListViewItem item in list.Items)
 				item.Selected = Array.IndexOf(texts, item.Text) >= 0;
 			Call(list, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
-			return (ContextMenuStrip)typeof(TD.SandBar.ContextMenuBarItem).GetProperty("Strip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b.RClickContextMenu, null);
+			return Strip(b.RClickContextMenu);
+		}
+
+		/// <summary>
+		/// The drop-down that shows a context menu.
+		/// </summary>
+		public static ContextMenuStrip Strip(TD.SandBar.ContextMenuBarItem menu)
+		{
+			return (ContextMenuStrip)typeof(TD.SandBar.ContextMenuBarItem).GetProperty("Strip", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu, null);
 		}
 
 		/// <summary>
