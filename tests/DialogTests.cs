@@ -118,6 +118,38 @@ namespace HEKPlus.Tests
 			});
 		}
 
+		/// <summary>
+		/// Customize's Default, then OK, puts the main window back to Whidbey.
+		/// </summary>
+		[Fact]
+		public void CustomizeDefaultThenOkPutsTheMainWindowBackToWhidbey()
+		{
+			Run.In(() =>
+			{
+				MainForm f = App.Start();
+				try
+				{
+					ApplicationSettings.LocalSettings.SandDockRenderer = new TD.SandDock.Rendering.Office2003Renderer();
+					ApplicationSettings.LocalSettings.SandBarRenderer = new TD.SandBar.Office2003Renderer();
+					ApplicationSettings.LocalSettings.PerformUpdate();
+					Ui.When(d => d is ViewCustomize, d =>
+					{
+						Ui.Field<Button>(d, "btnDefault").PerformClick();
+						Ui.Field<Button>(d, "btnOk").PerformClick();
+					});
+					Ui.Click(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "Tools", "Customize...");
+					Assert.IsType<TD.SandDock.Rendering.WhidbeyRenderer>(Ui.Field<TD.SandDock.SandDockManager>(f, "sandDockManager1").Renderer);
+					Assert.IsType<TD.SandBar.WhidbeyRenderer>(Ui.Field<TD.SandBar.SandBarManager>(f, "sandBarManager1").Renderer);
+				}
+				finally
+				{
+					App.Close(f);
+					ApplicationSettings.LocalSettings.SandDockRenderer = new TD.SandDock.Rendering.WhidbeyRenderer();
+					ApplicationSettings.LocalSettings.SandBarRenderer = new TD.SandBar.WhidbeyRenderer();
+				}
+			});
+		}
+
 		[Fact]
 		public void AboutShowsTheVersionThePluginAndTheProgramInformation()
 		{

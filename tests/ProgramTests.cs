@@ -52,25 +52,21 @@ namespace HEKPlus.Tests
 
 		/// <summary>
 		/// Closing writes Layout.cfg and Plugins.lst; the next start reads back the bounds, the
-		/// renderer, the closed Output window (View opens it again) and the plug-in turned off in
-		/// the Add-in Manager, which turns it on again.
+		/// renderer of the docks and the bars, a docked window's width, the closed Output window
+		/// (View opens it again) and the plug-in turned off in the Add-in Manager, which turns it
+		/// on again.
 		/// </summary>
 		[Fact]
 		public void ClosingKeepsTheLayoutAndThePluginStateForTheNextStart()
 		{
 			Run.In(() =>
 			{
+				Func<TD.SandDock.DockContainer, bool> right = c => c.Dock == DockStyle.Right;
 				MainForm f = App.Start();
 				f.SetBounds(40, 30, 700, 500);
 				ApplicationSettings.LocalSettings.SandDockRenderer = new TD.SandDock.Rendering.Office2003Renderer();
 				Ui.Field<TD.SandDock.DockableWindow>(f, "dcwOutput").Close();
-				Ui.When(d => d is global::HEKPlus.AddinManager, d =>
-				{
-					Ui.Find<CheckedListBox>(d).SetItemChecked(0, false);
-					d.DialogResult = DialogResult.OK;
-				});
-				Ui.Click(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "Tools", "Add-in Manager...");
-				Assert.DoesNotContain("Tag Extraction Queue", Ui.MenuTexts(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "View", "Add-in Windows"));
+				Ui.Find<TD.SandDock.DockContainer>(f, right).Width = 250;
 				App.Close(f);
 				ApplicationSettings.LocalSettings.SandDockRenderer = new TD.SandDock.Rendering.WhidbeyRenderer();
 
@@ -79,9 +75,21 @@ namespace HEKPlus.Tests
 				{
 					Assert.Equal(new System.Drawing.Rectangle(40, 30, 700, 500), f.Bounds);
 					Assert.IsType<TD.SandDock.Rendering.Office2003Renderer>(ApplicationSettings.LocalSettings.SandDockRenderer);
+					Assert.IsType<TD.SandBar.Office2003Renderer>(Ui.Field<TD.SandBar.SandBarManager>(f, "sandBarManager1").Renderer);
+					Assert.Equal(250, Ui.Find<TD.SandDock.DockContainer>(f, right).Width);
 					Assert.False(Ui.Field<TD.SandDock.DockableWindow>(f, "dcwOutput").Visible);
 					Ui.Click(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "View", "Output");
 					Assert.True(Ui.Field<TD.SandDock.DockableWindow>(f, "dcwOutput").Visible);
+					Ui.When(d => d is global::HEKPlus.AddinManager, d =>
+					{
+						Ui.Find<CheckedListBox>(d).SetItemChecked(0, false);
+						d.DialogResult = DialogResult.OK;
+					});
+					Ui.Click(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "Tools", "Add-in Manager...");
+					Assert.DoesNotContain("Tag Extraction Queue", Ui.MenuTexts(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "View", "Add-in Windows"));
+					App.Close(f);
+
+					f = App.Start(true);
 					PluginServices.AvailablePluginEx[] plugins = Ui.Field<PluginServices.AvailablePluginEx[]>(f, "Plugins");
 					Assert.False(plugins[0].PluginActive);
 					Assert.DoesNotContain("Tag Extraction Queue", Ui.MenuTexts(Ui.Field<TD.SandBar.MenuBar>(f, "mnuBarMain"), "View", "Add-in Windows"));
@@ -98,6 +106,7 @@ namespace HEKPlus.Tests
 				{
 					App.Close(f);
 					ApplicationSettings.LocalSettings.SandDockRenderer = new TD.SandDock.Rendering.WhidbeyRenderer();
+					ApplicationSettings.LocalSettings.SandBarRenderer = new TD.SandBar.WhidbeyRenderer();
 				}
 			});
 		}

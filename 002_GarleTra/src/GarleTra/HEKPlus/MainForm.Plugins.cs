@@ -75,12 +75,6 @@ namespace GarleTra.HEKPlus {
 				XYWH[i] = br.ReadInt32();
 			System.Drawing.Rectangle bounds = new System.Drawing.Rectangle(XYWH[0], XYWH[1], XYWH[2], XYWH[3]);
 			FormWindowState state = (FormWindowState)Enum.Parse(typeof(FormWindowState), br.ReadString());
-			// Applied once the form has loaded: Load scales the designed size (AutoScaleBaseSize),
-			// which must not scale the stored bounds again.
-			this.Load += delegate {
-				this.Bounds = bounds;
-				this.WindowState = state;
-			};
 			ApplicationSettings.LocalSettings.DockingHints = (TD.SandDock.DockingHints)Enum.Parse(typeof(TD.SandDock.DockingHints), br.ReadString());
 			ApplicationSettings.LocalSettings.DockingManager = (TD.SandDock.DockingManager)Enum.Parse(typeof(TD.SandDock.DockingManager), br.ReadString());
 			string renderer = br.ReadString();
@@ -88,7 +82,16 @@ namespace GarleTra.HEKPlus {
 			if (t == null)
 				t = GetType().Assembly.GetType(renderer);
 			ApplicationSettings.LocalSettings.SandDockRenderer = (TD.SandDock.Rendering.RendererBase)Activator.CreateInstance(t);
-			sandDockManager1.SetLayout(br.ReadString());
+			// The bars take the renderer that Customize pairs with the docks' renderer.
+			ApplicationSettings.LocalSettings.SandBarRenderer = ViewCustomize.SandBarRendererFor(ApplicationSettings.LocalSettings.SandDockRenderer);
+			string layout = br.ReadString();
+			// Applied once the form has loaded: Load scales the designed size (AutoScaleBaseSize),
+			// which must not scale the stored bounds and docked window sizes again.
+			this.Load += delegate {
+				this.Bounds = bounds;
+				this.WindowState = state;
+				sandDockManager1.SetLayout(layout);
+			};
 			mpbMapBrowser.SandDockLayout = br.ReadString();
 			br.Close();
 			ApplicationSettings.LocalSettings.PerformUpdate();

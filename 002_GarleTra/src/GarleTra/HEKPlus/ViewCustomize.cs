@@ -613,29 +613,41 @@ namespace GarleTra.HEKPlus
 			this.sandDockManager1.DockingManager = oobPropertyObject.DockingManager;
 
 			// Set sandbar preview styles
-			if(this.sandDockManager1.Renderer.GetType() == typeof(TD.SandDock.Rendering.EverettRenderer))
-			{
-				this.sandBarManager1.Renderer = new TD.SandBar.Office2002Renderer();
-			}
-			else if(this.sandDockManager1.Renderer.GetType() == typeof(TD.SandDock.Rendering.Office2003Renderer))
-			{
-				this.sandBarManager1.Renderer = new TD.SandBar.Office2003Renderer();
-			}
-			else if(this.sandDockManager1.Renderer.GetType() == typeof(TD.SandDock.Rendering.WhidbeyRenderer))
-			{
-				this.sandBarManager1.Renderer = new TD.SandBar.WhidbeyRenderer();
-			}
-			else
-			{
-				this.sandBarManager1.Renderer = new GarleTra.HEKPlus.SandBar.HEKPlusRenderer();
-			}
+			this.sandBarManager1.Renderer = SandBarRendererFor(this.sandDockManager1.Renderer);
 
 			// Sync status bars
 			this.prev_sbStatusBar.Renderer = this.sandBarManager1.Renderer;
 		}
 
+		/// <summary>
+		/// The bars' renderer that goes with a renderer of the docks.
+		/// </summary>
+		internal static TD.SandBar.IToolBarRenderer SandBarRendererFor(TD.SandDock.Rendering.RendererBase renderer)
+		{
+			if(renderer.GetType() == typeof(TD.SandDock.Rendering.EverettRenderer))
+			{
+				return new TD.SandBar.Office2002Renderer();
+			}
+			else if(renderer.GetType() == typeof(TD.SandDock.Rendering.Office2003Renderer))
+			{
+				return new TD.SandBar.Office2003Renderer();
+			}
+			else if(renderer.GetType() == typeof(TD.SandDock.Rendering.WhidbeyRenderer))
+			{
+				return new TD.SandBar.WhidbeyRenderer();
+			}
+			else
+			{
+				return new GarleTra.HEKPlus.SandBar.HEKPlusRenderer();
+			}
+		}
+
 		private void button4_Click(object sender, System.EventArgs e)
 		{
+			// Activate apply button, as a change in the grid does
+			this.applied = false;
+			this.btnApply.Enabled = true;
+
 			// Default settings
 			this.sandDockManager1.Renderer.Dispose();
 			this.sandBarManager1.Renderer = new TD.SandBar.WhidbeyRenderer();
