@@ -161,6 +161,18 @@ namespace HEKPlus.Tests
 				Assert.Equal("Yo", Encoding.Unicode.GetString(strings, 96, strings.Length - 96));
 				Assert.True(File.Exists(Path.Combine(folder, "ui", "shell", "main_menu", "main_menu.unicode_string_list")));
 				Assert.Equal(new string[] { "ui\\shell\\strings.tag_collection", "ui\\hud\\main_menu.unicode_string_list", "ui\\shell\\main_menu\\main_menu.unicode_string_list" }, File.ReadAllLines(list));
+
+				// A dependent whose path leads out of the chosen folder is not written
+				string map = TestMap.Write(Path.Combine(folder, "b.map"));
+				byte[] data = File.ReadAllBytes(map);
+				int at = TestMap.IndexOffset + 40 + 32 * TestMap.Classes.Length;
+				for (int i = 0; i < 3; i++)
+					at += TestMap.Paths[i].Length + 1;
+				Encoding.ASCII.GetBytes("..\\..\\main_menu\0").CopyTo(data, at);
+				File.WriteAllBytes(map, data);
+				ExtractTo(map, Path.Combine(folder, "x", "y"), true, true, null, new string[] { "ui", "shell" }, "strings");
+				Assert.True(File.Exists(Path.Combine(folder, "x", "y", "ui", "shell", "strings.tag_collection")));
+				Assert.False(File.Exists(Path.Combine(folder, "main_menu.unicode_string_list")));
 			});
 		}
 

@@ -157,8 +157,7 @@ namespace TagExtractor.Script_Parser
 		public void AddItem(uint item, bool rec)
 		{
 			if (!UseRecursiveArray) { UseRecursiveArray = true; }
-			if (!tagIDsToConvert.Contains(item)) { tagIDsToConvert.Add(item); }
-			tagIDsToConvertRecursive.Add(rec);
+			if (!tagIDsToConvert.Contains(item)) { tagIDsToConvert.Add(item); tagIDsToConvertRecursive.Add(rec); }
 		}
 		
 		public void AddItem(uint item)
@@ -196,6 +195,7 @@ namespace TagExtractor.Script_Parser
 			int i;
 			Map.Tag t;
 			string fPath, tPath, nPath;
+			if (tagIDsToConvert.Count == 0) { return; }
 			ConversionScript con = new ConversionScript();
 			FileStream fs = new FileStream(Globals.Host.PluginDataFolder + @"\GarleTra\Tag Converter\definitions.scc", FileMode.Open);
 			BinaryReader conr = new BinaryReader(fs);
@@ -235,6 +235,14 @@ namespace TagExtractor.Script_Parser
 					rawden = true;
 				} else {
 					rawden = false;
+				}
+				
+				// A tag whose path leads out of the chosen folder is not extracted
+				if (Array.IndexOf(t.Path.Split('\\', '/'), "..") != -1)
+				{
+					tagIDsToConvert.RemoveAt(i);
+					if (tagIDsToConvert.Count > 0) { continue; }
+					else { break; }
 				}
 				
 				// Check filenames for name overwriting
@@ -535,7 +543,7 @@ namespace TagExtractor.Script_Parser
 												Array.Reverse(t3,48,2);
 												Array.Reverse(t3,50,2);
 												Array.Reverse(t3,52,4);
-												for (int index = 56; index < currentData.size - 20; index += 20)
+												for (int index = 56; index <= currentData.size - 20; index += 20)
 												{
 													Array.Reverse(t3,index,2);
 													Array.Reverse(t3,index+2,2);
