@@ -116,6 +116,14 @@ namespace HEKPlus.Tests
 					Assert.Equal(TestMap.Paths[3], found[0]);
 					Assert.Equal(TestMap.Paths[1], found[1]);
 					Assert.Equal("No tag was found with that ID.", message.ToString());
+
+					// A value given to the dialog in hex mode reads back the same
+					ApplicationSettings.LocalSettings.HEKPlusRegistryKey.SetValue("GotoUseHex", 1);
+					using (GotoDialog d = new GotoDialog())
+					{
+						d.TextBoxValue = 255;
+						Assert.Equal(255u, d.TextBoxValue);
+					}
 				}
 				finally
 				{

@@ -28,6 +28,13 @@ namespace AxSHDocVw
 		}
 	}
 
+	public delegate void DWebBrowserEvents2_DocumentCompleteEventHandler(object sender, DWebBrowserEvents2_DocumentCompleteEvent e);
+
+	/// <summary>Raised once a page that was navigated to is on screen.</summary>
+	public class DWebBrowserEvents2_DocumentCompleteEvent
+	{
+	}
+
 	/// <summary>
 	/// The browser: a scrolling flow of labels, links and buttons, one page at a time, with a history
 	/// of the addresses navigated to.
@@ -48,6 +55,7 @@ namespace AxSHDocVw
 		private string pending;		// the page to show once the handle exists
 
 		public event DWebBrowserEvents2_BeforeNavigate2EventHandler BeforeNavigate2;
+		public event DWebBrowserEvents2_DocumentCompleteEventHandler DocumentComplete;
 
 		public AxWebBrowser()
 		{
@@ -303,6 +311,8 @@ namespace AxSHDocVw
 			Flush();
 			page.ResumeLayout();
 			page.AutoScrollPosition = Point.Empty;
+			if (written == null && DocumentComplete != null)
+				DocumentComplete(this, new DWebBrowserEvents2_DocumentCompleteEvent());
 		}
 
 		private void Follow(string target)

@@ -117,6 +117,7 @@ namespace HEKPlus
 		private string currentTutorialFolder = "";
 		private AxSHDocVw.AxWebBrowser wb;
 		private string pageToLoad;
+		private string pendingHtml;
 
 		public HEKPlusNews()
 		{
@@ -130,6 +131,7 @@ namespace HEKPlus
 			this.wb.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.wb.TabIndex = 1;
 			this.wb.BeforeNavigate2 += new AxSHDocVw.DWebBrowserEvents2_BeforeNavigate2EventHandler(this.wb_BeforeNavigate2);
+			this.wb.DocumentComplete += new AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler(this.wb_DocumentComplete);
 			this.Controls.Add(this.wb);
 			this.wb.BringToFront();
 			wb.EndInit();
@@ -234,7 +236,7 @@ namespace HEKPlus
 							break;
 						}
 
-						html +=	"<tr><td><font face=\"Tahoma\" size=\"2\"><a href=\"hekplus:openMap?" + MRUString + "\">" + Path.GetFileNameWithoutExtension(MRUString) + "</a></font></td>\n" +
+						html +=	"<tr><td><font face=\"Tahoma\" size=\"2\"><a href=\"hekplus:openMap?" + Uri.EscapeDataString(MRUString) + "\">" + Path.GetFileNameWithoutExtension(MRUString) + "</a></font></td>\n" +
 							"<td><font face=\"Tahoma\" size=\"2\">" + MRUString + "</a></font></td>\n" +
 							"</tr>";
 
@@ -277,11 +279,12 @@ namespace HEKPlus
 			try
 			{ 			
 				// Open!
-				System.Net.WebClient wClient = new System.Net.WebClient();
-				StreamReader myReader = new StreamReader(wClient.OpenRead(pageToLoad));
-				html = getTutorialText(myReader.ReadToEnd(), true);
+				using (System.Net.WebClient wClient = new System.Net.WebClient())
+				using (StreamReader myReader = new StreamReader(wClient.OpenRead(pageToLoad)))
+				{
+					html = getTutorialText(myReader.ReadToEnd(), true);
+				}
 				setBrowserHtml(html);
-				myReader.Close();
 			}
 			catch (Exception ex)
 			{
@@ -301,21 +304,22 @@ namespace HEKPlus
 			try
 			{ 
 				//Read URL
-				StreamReader myReader = new StreamReader(Application.StartupPath + "\\tutorials.txt");
-				currentTutorialFolder = myReader.ReadLine().TrimEnd('/');
-				myReader.Close();
+				using (StreamReader myReader = new StreamReader(Application.StartupPath + "\\tutorials.txt"))
+					currentTutorialFolder = myReader.ReadLine().TrimEnd('/');
 
 				//Open connection again
-				System.Net.WebClient wClient = new System.Net.WebClient();
-				myReader = new StreamReader(wClient.OpenRead(currentTutorialFolder + "/" + "tutorialindex.txt"));
-				pageToLoad = myReader.ReadLine();
-				myReader.Close();
+				using (System.Net.WebClient wClient = new System.Net.WebClient())
+				{
+					// Kept here, not in pageToLoad, which a tutorial link may be loading meanwhile
+					string indexPage;
+					using (StreamReader myReader = new StreamReader(wClient.OpenRead(currentTutorialFolder + "/" + "tutorialindex.txt")))
+						indexPage = myReader.ReadLine();
 
-				// Open!
-				myReader = new StreamReader(wClient.OpenRead(pageToLoad));
-				html = getTutorialText(myReader.ReadToEnd(), true, "Refresh");
+					// Open!
+					using (StreamReader myReader = new StreamReader(wClient.OpenRead(indexPage)))
+						html = getTutorialText(myReader.ReadToEnd(), true, "Refresh");
+				}
 				setBrowserHtml(html);
-				myReader.Close();
 			}
 			catch (Exception ex)
 			{
@@ -389,11 +393,35 @@ namespace HEKPlus
 
 		private void setBrowserHtml(string html)
 		{
-			// Use the interface
+			// The tutorial loaders hand their page to the control's thread, which drops it once
+			// the Maps tab has been chosen again
+			if (InvokeRequired)
+			{
+				BeginInvoke(new MethodInvoker(delegate { if (tabIndex == 1) setBrowserHtml(html); }));
+				return;
+			}
+
+			// Use the interface; right after Navigate the document may not exist yet, and the
+			// page is then written once it has loaded
 			MSHTML.IHTMLDocument2 doc3 = wb.Document as MSHTML.IHTMLDocument2;
+			if (doc3 == null)
+			{
+				pendingHtml = html;
+				return;
+			}
 			doc3.clear();
 			doc3.writeln(html);
 			doc3.close();
+		}
+
+		private void wb_DocumentComplete(object sender, AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEvent e)
+		{
+			if (pendingHtml != null)
+			{
+				string html = pendingHtml;
+				pendingHtml = null;
+				setBrowserHtml(html);
+			}
 		}
 
 		private void wb_BeforeNavigate2(object sender, AxSHDocVw.DWebBrowserEvents2_BeforeNavigate2Event e)
@@ -402,6 +430,13 @@ namespace HEKPlus
 			string urlString = (string)e.uRL;
 			if (url.Scheme == "hekplus")
 			{
+				// A tutorial page comes from the tutorials server: from there only another
+				// tutorial page, the tutorial menu or the Maps tab can be asked for
+				if (tabIndex == 1 && url.LocalPath != "loadPage" && url.LocalPath != "tutorialBack" && url.LocalPath != "mapsTab")
+				{
+					e.cancel = true;
+					return;
+				}
 				switch (url.LocalPath)
 				{
 					case "openMap":
@@ -409,17 +444,7 @@ namespace HEKPlus
 							OpenMap();
 						else 
 						{
-							urlString = url.Query.Remove(0,1);
-							for (int i=0;i<urlString.Length;i++) 
-							{
-								if (urlString[i]=='%') 
-								{
-									int dummy=0;
-									char c=Uri.HexUnescape(urlString.Substring(i,3), ref dummy);
-									urlString = urlString.Replace(urlString.Substring(i,3), (new String(c,1)));
-									i = 0;
-								}
-							}						
+							urlString = Uri.UnescapeDataString(url.Query.Remove(0,1));
 							OpenChosenMap(urlString);
 						}
 						e.cancel = true;
@@ -448,19 +473,9 @@ namespace HEKPlus
 						e.cancel = true;
 						break;
 					case "loadPage":
-						urlString = url.Query.Remove(0,1);
-						for (int i=0;i<urlString.Length;i++) 
-						{
-							if (urlString[i]=='%') 
-							{
-								int dummy=0;
-								char c=Uri.HexUnescape(urlString.Substring(i,3), ref dummy);
-								urlString = urlString.Replace(urlString.Substring(i,3), (new String(c,1)));
-								i = 0;
-							}
-						}
+						urlString = Uri.UnescapeDataString(url.Query.Remove(0,1));
 						pageToLoad = urlString;
-						if (!urlString.StartsWith("http://")) 
+						if (!urlString.StartsWith("http://") && !urlString.StartsWith("https://")) 
 						{
 							pageToLoad = this.currentTutorialFolder + "/" + pageToLoad;
 						}

@@ -112,7 +112,10 @@ namespace GarleTra.HEKPlus
 			System.IO.Stream s = a.GetManifestResourceStream(a.GetName().Name + ".Resources.About.rtf");
 
 			if(s != null)
+			{
 				rchAboutInfo.LoadFile(s, RichTextBoxStreamType.RichText);
+				s.Close();
+			}
 		}
 
 		/// <summary>
@@ -471,6 +474,7 @@ namespace GarleTra.HEKPlus
 			if(Key != null)
 			{
 				sPath = (string)Key.GetValue(gREGVALSYSINFO);
+				Key.Close();
 			}
 			else
 			{
@@ -483,6 +487,7 @@ namespace GarleTra.HEKPlus
 				// This value is used as a folder. MSINFO32.EXE is appended only if that file
 				// exists there. Without either key, nothing is launched.
 				sPath = (string)Key.GetValue(gREGVALSYSINFOLOC);
+				Key.Close();
 								
 				if(System.IO.File.Exists(sPath + @"\MSINFO32.EXE"))
 					sPath += @"\MSINFO32.EXE";
@@ -500,6 +505,7 @@ namespace GarleTra.HEKPlus
 			catch     
 			{
 			}     
+			exeProcess.Dispose();
 		}
 
 		private void button3_Click(object sender, System.EventArgs e)

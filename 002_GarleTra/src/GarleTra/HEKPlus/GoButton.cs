@@ -44,8 +44,10 @@ namespace GarleTra.HEKPlus
 				Pressed = Image.FromStream(s);
 			s = a.GetManifestResourceStream(a.GetName().Name + ".Options.Resources.go_button_h.gif");
 			if (s != null)
+			{
 				Hover = Image.FromStream(s);
-			s.Close();
+				s.Close();
+			}
 			this.Image = Default;
 		}
 		protected override void OnMouseEnter(System.EventArgs e)

@@ -335,7 +335,7 @@ namespace GarleTra.HEKPlus
       }
       set
       {
-        txtGoto.Text = value.ToString();
+        txtGoto.Text = rdoDecimal.Checked ? value.ToString() : Convert.ToString( (long)value, 16 );
       }
     }
 

@@ -590,7 +590,7 @@ namespace GarleTra.HEKPlus {
 			// 
 			// opnMapFile
 			// 
-			this.opnMapFile.Filter = "Halo Map Cache files (*.map;*.hld)|*.map;*.hdl|All Files (*.*)|*.*";
+			this.opnMapFile.Filter = "Halo Map Cache files (*.map;*.hld)|*.map;*.hld|All Files (*.*)|*.*";
 			this.opnMapFile.Multiselect = true;
 			// 
 			// dcwOutput
@@ -691,6 +691,7 @@ namespace GarleTra.HEKPlus {
 			Microsoft.Win32.RegistryKey l = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Microsoft Games\\Halo");
 			if (l != null) {
 				defaultDir = (string)l.GetValue("EXE Path") + "\\Maps";
+				l.Close();
 			}
 			opnMapFile.InitialDirectory = (string)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("MapsFolder", defaultDir);
 			if (opnMapFile.ShowDialog() == DialogResult.OK) {

@@ -50,9 +50,9 @@ namespace GarleTra.HEKPlus
 		static TD.SandDock.Rendering.RendererBase sdren = new TD.SandDock.Rendering.WhidbeyRenderer();
 		public TD.SandDock.Rendering.RendererBase SandDockRenderer{
 			get{return sdren;}
-			// The old renderer is disposed before the new one is stored, so it must not be used
+			// The old renderer is disposed before another one is stored, so it must not be used
 			// again elsewhere.
-			set{sdren.Dispose();sdren = value;}
+			set{if(sdren != value)sdren.Dispose();sdren = value;}
 		}
 		#endregion
 		

@@ -648,8 +648,9 @@ namespace GarleTra.HEKPlus
 			this.applied = false;
 			this.btnApply.Enabled = true;
 
-			// Default settings
-			this.sandDockManager1.Renderer.Dispose();
+			// Default settings; the renderer that the main window still uses is not disposed
+			if(this.sandDockManager1.Renderer != ApplicationSettings.LocalSettings.SandDockRenderer)
+				this.sandDockManager1.Renderer.Dispose();
 			this.sandBarManager1.Renderer = new TD.SandBar.WhidbeyRenderer();
 			this.sandDockManager1.Renderer = new TD.SandDock.Rendering.WhidbeyRenderer();
 			this.prev_sbStatusBar.Renderer = this.sandBarManager1.Renderer;
@@ -705,8 +706,9 @@ namespace GarleTra.HEKPlus
 			this.btnApply.Enabled = false;
 			this.btnApply.Invalidate();
 
-			// Dispose
-			ApplicationSettings.LocalSettings.SandDockRenderer.Dispose();
+			// Dispose, unless the same renderer is applied again
+			if(ApplicationSettings.LocalSettings.SandDockRenderer != this.sandDockManager1.Renderer)
+				ApplicationSettings.LocalSettings.SandDockRenderer.Dispose();
 
 			// Save values
 			ApplicationSettings.LocalSettings.SandBarRenderer = this.sandBarManager1.Renderer;

@@ -67,9 +67,10 @@ namespace GarleTra.HEKPlus.Options
 
 			set
 			{
-				// The current renderer is disposed before the replacement is built, so the old
-				// instance must not be in use elsewhere after assignment.
-				renderer.Dispose();
+				// The current renderer is disposed before the replacement is built, unless it is
+				// the one the main window uses (as given to SetRenderer).
+				if(renderer != GarleTra.HEKPlus.ApplicationSettings.LocalSettings.SandDockRenderer)
+					renderer.Dispose();
 				
 				OptionsObjectRenderer ooR = value;
 				// Each enum value maps to a new renderer instance; a value with no case leaves the
@@ -148,10 +149,10 @@ namespace GarleTra.HEKPlus.Options
 
 
 		/// <summary>
-		/// The field starts false while DefaultValue says True, so the grid shows the initial value
-		/// as changed.
+		/// The field starts true, as DefaultValue says, so the grid shows the initial value as
+		/// unchanged.
 		/// </summary>
-		private bool useTabbedDocuments;
+		private bool useTabbedDocuments = true;
 		/// <summary>
 		/// Indicates whether to use a 'Tabbed Document' interface as 
 		/// opposed to an 'MDI Environment'

@@ -54,6 +54,7 @@ namespace GarleTra.HEKPlus.Options
 				// If the install entry has no "EXE Path" value, the cast gives null and the result
 				// is just "\Maps".
 				registryfolder = (string) r.GetValue("EXE Path") + @"\Maps";
+				r.Close();
 			}
 
 			// A stored MapsFolder value wins; otherwise the folder from the install entry, or
@@ -220,6 +221,7 @@ namespace GarleTra.HEKPlus.Options
 			if(r != null)
 			{
 				txtDefMapsFolder.Text = (string) r.GetValue("EXE Path") + @"\Maps";
+				r.Close();
 			}
 		}
 

@@ -72,12 +72,11 @@ namespace GarleTra.HEKPlus.SandDock
 
 		protected override void DrawAutoHideBarBackground(Control container, Control control, Graphics graphics, Rectangle bounds)
 		{
-			graphics.FillRectangle(
-				new SolidBrush(RendererBase.InterpolateColors(
+			using (Brush b = new SolidBrush(RendererBase.InterpolateColors(
 					Color.White,
 					SystemColors.Control,
-					.5f)),
-				bounds);
+					.5f)))
+				graphics.FillRectangle(b, bounds);
 		}
 		
 		protected override void DrawTabStripTab (Graphics graphics, Rectangle bounds, Image image, string text, Font font, Color backColor, Color foreColor, DrawItemState state, bool drawSeparator)
@@ -131,7 +130,8 @@ namespace GarleTra.HEKPlus.SandDock
 					((bounds.Top+bounds.Bottom)/2)-(graphics.MeasureString(text, font).Height/2)+1,
 					bounds.Width - 22,
 					graphics.MeasureString(text, font).Height);
-				graphics.DrawString(text, font, new SolidBrush(foreColor), textBounds, format);
+				using (Brush t = new SolidBrush(foreColor))
+					graphics.DrawString(text, font, t, textBounds, format);
 
 				p.Dispose();
 				b.Dispose();
@@ -176,7 +176,8 @@ namespace GarleTra.HEKPlus.SandDock
 					((bounds.Top+bounds.Bottom)/2)-(graphics.MeasureString(text, font).Height/2)+1,
 					bounds.Width - 22,
 					graphics.MeasureString(text, font).Height);
-				graphics.DrawString(text, font, new SolidBrush(foreColor), textBounds, format);
+				using (Brush t = new SolidBrush(foreColor))
+					graphics.DrawString(text, font, t, textBounds, format);
 
 				p.Dispose();
 				b.Dispose();
@@ -187,7 +188,7 @@ namespace GarleTra.HEKPlus.SandDock
 		protected override void DrawControlClientBackground(Graphics graphics, Rectangle bounds, Color backColor)
 		{
 			// Draw G Border
-			graphics.DrawRectangle(new Pen(SystemColors.ControlDark), bounds);
+			graphics.DrawRectangle(SystemPens.ControlDark, bounds);
 
 		}
 
