@@ -100,7 +100,7 @@ namespace HEKPlus.Tests
 					Ui.When(d => d is ViewCustomize, d =>
 					{
 						Ui.Field<OptionsObject>(d, "oobPropertyObject").Renderer = OptionsObjectRenderer.Office2003;
-						Ui.Call(d, "propertyGrid1_PropertyValueChanged", null, null);
+						Ui.Call(d, "prgPropertyGrid_PropertyValueChanged", null, null);
 						preview = Ui.Field<TD.SandBar.SandBarManager>(d, "sandBarManager1").Renderer;
 						Ui.Field<Button>(d, "btnOk").PerformClick();
 					});

@@ -102,7 +102,7 @@ namespace HEKPlus.Tests
 						string[] answer = answers[i];
 						Ui.When(d => d is GotoDialog, d =>
 						{
-							Ui.Field<RadioButton>(d, answer[0] == "ID" ? "rdoID" : "radioButton1").Checked = true;
+							Ui.Field<RadioButton>(d, answer[0] == "ID" ? "rdoID" : "rdoOffset").Checked = true;
 							Ui.Field<RadioButton>(d, answer[1] == "Hex" ? "rdoHex" : "rdoDecimal").Checked = true;
 							Ui.Field<TextBox>(d, "txtGoto").Text = answer[2];
 							if (answer[2] == "12")

@@ -64,8 +64,8 @@ namespace TagExtractor
 			tceq = new TagConverterExtractQueue();
 			tceq.ExtractStart += new EventHandler(tceq_ExtractStart);
 			tceq.LoadOptions += new EventHandler(tceq_LoadOptions);
-			System.Reflection.Assembly asymbly = System.Reflection.Assembly.GetExecutingAssembly();
-			System.Drawing.Image img = System.Drawing.Image.FromStream( asymbly.GetManifestResourceStream(asymbly.GetName().Name.ToString() + ".Resources.icon_small.png"));
+			System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
+			System.Drawing.Image img = System.Drawing.Image.FromStream( assembly.GetManifestResourceStream(assembly.GetName().Name.ToString() + ".Resources.icon_small.png"));
 			pWindow = new PluginWindow(tceq, "Tag Extraction Queue", PluginWindow.WindowType.Dockable, img);
 			pWindow.OptionsButton = false;
 			pWindow.SupportDragDrop = true;
@@ -399,8 +399,8 @@ namespace TagExtractor
 		{
 			get
 			{
-				System.Reflection.Assembly asymbly = System.Reflection.Assembly.GetExecutingAssembly();
-				return new System.Drawing.Icon(asymbly.GetManifestResourceStream(asymbly.GetName().Name.ToString() + ".Resources.HTC.ico"),32,32);
+				System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
+				return new System.Drawing.Icon(assembly.GetManifestResourceStream(assembly.GetName().Name.ToString() + ".Resources.HTC.ico"),32,32);
 			}
 		}
 		/// <summary>

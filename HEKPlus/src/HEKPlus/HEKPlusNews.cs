@@ -403,15 +403,15 @@ namespace HEKPlus
 
 			// Use the interface; right after Navigate the document may not exist yet, and the
 			// page is then written once it has loaded
-			MSHTML.IHTMLDocument2 doc3 = wb.Document as MSHTML.IHTMLDocument2;
-			if (doc3 == null)
+			MSHTML.IHTMLDocument2 doc = wb.Document as MSHTML.IHTMLDocument2;
+			if (doc == null)
 			{
 				pendingHtml = html;
 				return;
 			}
-			doc3.clear();
-			doc3.writeln(html);
-			doc3.close();
+			doc.clear();
+			doc.writeln(html);
+			doc.close();
 		}
 
 		private void wb_DocumentComplete(object sender, AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEvent e)

@@ -340,17 +340,17 @@ namespace TagExtractor.Script_Parser
 						r = new BinaryReader(new FileStream(sndLoc, FileMode.Open));
 					}
 					
-					uint BaseAddress2;
+					uint tagBaseAddress;
 					bool move_on = false;
 
 					if (t.TagClass == Functions.StringToUInt("sbsp"))
 					{
-						BaseAddress2 = t.BspBaseAddress;
+						tagBaseAddress = t.BspBaseAddress;
 					} else {
-						BaseAddress2 = m.BaseAddress;
+						tagBaseAddress = m.BaseAddress;
 					}
 
-					int index2 = 0;
+					int dataOffset = 0;
 					
 					while (true)
 					{
@@ -405,12 +405,12 @@ namespace TagExtractor.Script_Parser
 											case ConversionScript.CommandRawDataType.BspCompressedVertices:
 												if (currentData.size == 0)
 												{
-													uint[] d2 = (uint[])currentData.extraData;
-													if ((d2[0] + d2[1]) <= 0) { break; }
+													uint[] vertexCounts = (uint[])currentData.extraData;
+													if ((vertexCounts[0] + vertexCounts[1]) <= 0) { break; }
 													
 													byte[] dataa;
 													
-													dataa = new byte[(d2[0] * 32) + (d2[1] * 8)];
+													dataa = new byte[(vertexCounts[0] * 32) + (vertexCounts[1] * 8)];
 													output.Write(dataa);
 												} else {
 													map.BaseStream.Position = currentData.offset;
@@ -439,7 +439,7 @@ namespace TagExtractor.Script_Parser
 												if (currentData.size == 0) { break; }
 												map.BaseStream.Position = currentData.offset;
 												t2 = map.ReadBytes(currentData.size);
-												index2 = 0;
+												dataOffset = 0;
 												
 												if (anim_data[0] > 0)
 												{
@@ -447,32 +447,32 @@ namespace TagExtractor.Script_Parser
 													     index < anim_data[0];
 													     index++)
 													{ 
-														int index4 = index & 0x1F;
-														int bit2 = 0;
-														if (index > index4)
+														int nodeBit = index & 0x1F;
+														int maskWord = 0;
+														if (index > nodeBit)
 														{
-															bit2 = 1;
+															maskWord = 1;
 														}
 														
-														if (!node_equals(index4, (bit2 == 0) ? anim_data[3] : anim_data[4]))
+														if (!node_equals(nodeBit, (maskWord == 0) ? anim_data[3] : anim_data[4]))
 														{
-															Array.Reverse(t2,index2,2);
-															Array.Reverse(t2,index2+2,2);
-															Array.Reverse(t2,index2+4,2);
-															Array.Reverse(t2,index2+6,2);
-															index2 += 8;
+															Array.Reverse(t2,dataOffset,2);
+															Array.Reverse(t2,dataOffset+2,2);
+															Array.Reverse(t2,dataOffset+4,2);
+															Array.Reverse(t2,dataOffset+6,2);
+															dataOffset += 8;
 														}
-														if (!node_equals(index4, (bit2 == 0) ? anim_data[1] : anim_data[2]))
+														if (!node_equals(nodeBit, (maskWord == 0) ? anim_data[1] : anim_data[2]))
 														{
-															Array.Reverse(t2,index2,4);
-															Array.Reverse(t2,index2+4,4);
-															Array.Reverse(t2,index2+8,4);
-															index2 += 12;
+															Array.Reverse(t2,dataOffset,4);
+															Array.Reverse(t2,dataOffset+4,4);
+															Array.Reverse(t2,dataOffset+8,4);
+															dataOffset += 12;
 														}
-														if (!node_equals(index4, (bit2 == 0) ? anim_data[5] : anim_data[6]))
+														if (!node_equals(nodeBit, (maskWord == 0) ? anim_data[5] : anim_data[6]))
 														{
-															Array.Reverse(t2,index2,4);
-															index2 += 4;
+															Array.Reverse(t2,dataOffset,4);
+															dataOffset += 4;
 														}
 													}
 												}
@@ -483,7 +483,7 @@ namespace TagExtractor.Script_Parser
 												if (currentData.size == 0) { break; }
 												map.BaseStream.Position = currentData.offset;
 												t3 = map.ReadBytes(currentData.size);
-												index2 = 0;
+												dataOffset = 0;
 												if (anim_data[9] == 1)
 												{
 													t2 = new byte[anim_data[10] + anim_data[11]];
@@ -499,32 +499,32 @@ namespace TagExtractor.Script_Parser
 														     index < anim_data[0];
 														     index++)
 														{ 
-															int index4 = index & 0x1F;
-															int bit2 = 0;
-															if (index > index4)
+															int nodeBit = index & 0x1F;
+															int maskWord = 0;
+															if (index > nodeBit)
 															{
-																bit2 = 1;
+																maskWord = 1;
 															}
 															
-															if (node_equals(index4, (bit2 == 0) ? anim_data[3] : anim_data[4]))
+															if (node_equals(nodeBit, (maskWord == 0) ? anim_data[3] : anim_data[4]))
 															{
-																Array.Reverse(t3,index2,2);
-																Array.Reverse(t3,index2+2,2);
-																Array.Reverse(t3,index2+4,2);
-																Array.Reverse(t3,index2+6,2);
-																index2 += 8;
+																Array.Reverse(t3,dataOffset,2);
+																Array.Reverse(t3,dataOffset+2,2);
+																Array.Reverse(t3,dataOffset+4,2);
+																Array.Reverse(t3,dataOffset+6,2);
+																dataOffset += 8;
 															}
-															if (node_equals(index4, (bit2 == 0) ? anim_data[1] : anim_data[2]))
+															if (node_equals(nodeBit, (maskWord == 0) ? anim_data[1] : anim_data[2]))
 															{
-																Array.Reverse(t3,index2,4);
-																Array.Reverse(t3,index2+4,4);
-																Array.Reverse(t3,index2+8,4);
-																index2 += 12;
+																Array.Reverse(t3,dataOffset,4);
+																Array.Reverse(t3,dataOffset+4,4);
+																Array.Reverse(t3,dataOffset+8,4);
+																dataOffset += 12;
 															}
-															if (node_equals(index4, (bit2 == 0) ? anim_data[5] : anim_data[6]))
+															if (node_equals(nodeBit, (maskWord == 0) ? anim_data[5] : anim_data[6]))
 															{
-																Array.Reverse(t3,index2,4);
-																index2 += 4;
+																Array.Reverse(t3,dataOffset,4);
+																dataOffset += 4;
 															}
 														}
 													}
@@ -624,15 +624,15 @@ namespace TagExtractor.Script_Parser
 								continue;
 							}
 						} else {
-							data_Block d2 = new data_Block();
-							d2.command = (ConversionScript.CommandStruct)con.FirstCommand;
-							d2.offset = t.MetaDataOffset;
-							d2.elementCount = 1;
+							data_Block root = new data_Block();
+							root.command = (ConversionScript.CommandStruct)con.FirstCommand;
+							root.offset = t.MetaDataOffset;
+							root.elementCount = 1;
 							
-							tdata = map.ReadBytes(d2.command.Size);
+							tdata = map.ReadBytes(root.command.Size);
 							
-							current = d2;
-							struct_list.Add(d2);
+							current = root;
+							struct_list.Add(root);
 						}
 						current.data_array = new ArrayList();
 						
@@ -659,7 +659,7 @@ namespace TagExtractor.Script_Parser
 											
 											map.BaseStream.Position = current.offset + ind_off + cStruct.Offset;
 											newData.elementCount = map.ReadInt32();
-											newData.offset = map.ReadUInt32() - BaseAddress2;
+											newData.offset = map.ReadUInt32() - tagBaseAddress;
 										
 											current.data_array.Add(newData);
 											break;
@@ -840,7 +840,7 @@ namespace TagExtractor.Script_Parser
 													map.BaseStream.Position += 8;
 													if (raw_items.size > 0)
 													{
-														raw_items.offset = map.ReadUInt32() - BaseAddress2;
+														raw_items.offset = map.ReadUInt32() - tagBaseAddress;
 													}
 													
 													current.data_array.Add(raw_items);
@@ -854,7 +854,7 @@ namespace TagExtractor.Script_Parser
 													map.BaseStream.Position += 8;
 													if (raw_items2.size > 0)
 													{
-														raw_items2.offset = map.ReadUInt32() - BaseAddress2;
+														raw_items2.offset = map.ReadUInt32() - tagBaseAddress;
 													} else {
 														uint[] s2vertexspecial = new uint[2];
 														raw_items2.extraData = s2vertexspecial;
@@ -876,7 +876,7 @@ namespace TagExtractor.Script_Parser
 												
 													if (0 < BitmapCount)
 													{
-														uint BitmapOffset = map.ReadUInt32() - BaseAddress2;
+														uint BitmapOffset = map.ReadUInt32() - tagBaseAddress;
 														uint TotalSize = 0;
 														uint[] BitmapExtra;
 														
@@ -922,7 +922,7 @@ namespace TagExtractor.Script_Parser
 													map.BaseStream.Position = current.offset + ind_off + 96;
 													if (snd_extra[2] > 0)
 													{
-														snd_extra[3] = map.ReadUInt32() - BaseAddress2;
+														snd_extra[3] = map.ReadUInt32() - tagBaseAddress;
 													}
 													
 													map.BaseStream.Position = current.offset + ind_off + 104;
@@ -930,7 +930,7 @@ namespace TagExtractor.Script_Parser
 													map.BaseStream.Position = current.offset + ind_off + 116;
 													if (snd_extra[4] > 0)
 													{
-														snd_extra[5] = map.ReadUInt32() - BaseAddress2;
+														snd_extra[5] = map.ReadUInt32() - tagBaseAddress;
 													}
 													
 													raw_sound.extraData = snd_extra;
@@ -1051,64 +1051,64 @@ namespace TagExtractor.Script_Parser
 															
 															if (anim_extra[9] == 1)
 															{
-																index2 = 0;
+																dataOffset = 0;
 																if (anim_extra[0] > 0)
 																{
 																	for (byte index = 0;
 																	     index < anim_extra[0];
 																	     index++)
 																	{ 
-																		int index4 = index & 0x1F;
-																		int bit3 = 0;
-																		if (index > index4)
+																		int nodeBit = index & 0x1F;
+																		int maskWord = 0;
+																		if (index > nodeBit)
 																		{
-																			bit3 = 1;
+																			maskWord = 1;
 																		}
 																		
-																		if (!node_equals(index4, (bit3 == 0) ? anim_extra[3] : anim_extra[4]))
+																		if (!node_equals(nodeBit, (maskWord == 0) ? anim_extra[3] : anim_extra[4]))
 																		{
-																			index2 += 8;
+																			dataOffset += 8;
 																		}
-																		if (!node_equals(index4, (bit3 == 0) ? anim_extra[1] : anim_extra[2]))
+																		if (!node_equals(nodeBit, (maskWord == 0) ? anim_extra[1] : anim_extra[2]))
 																		{
-																			index2 += 12;
+																			dataOffset += 12;
 																		}
-																		if (!node_equals(index4, (bit3 == 0) ? anim_extra[5] : anim_extra[6]))
+																		if (!node_equals(nodeBit, (maskWord == 0) ? anim_extra[5] : anim_extra[6]))
 																		{
-																			index2 += 4;
+																			dataOffset += 4;
 																		}
 																	}
 																}
-																anim_extra[10] = (uint)index2;
-																index2 = 0;
+																anim_extra[10] = (uint)dataOffset;
+																dataOffset = 0;
 																if (anim_extra[0] > 0)
 																{
 																	for (byte index = 0;
 																	     index < anim_extra[0];
 																	     index++)
 																	{ 
-																		int index4 = index & 0x1F;
-																		int bit3 = 0;
-																		if (index > index4)
+																		int nodeBit = index & 0x1F;
+																		int maskWord = 0;
+																		if (index > nodeBit)
 																		{
-																			bit3 = 1;
+																			maskWord = 1;
 																		}
 																		
-																		if (node_equals(index4, (bit3 == 0) ? anim_extra[3] : anim_extra[4]))
+																		if (node_equals(nodeBit, (maskWord == 0) ? anim_extra[3] : anim_extra[4]))
 																		{
-																			index2 += 8;
+																			dataOffset += 8;
 																		}
-																		if (node_equals(index4, (bit3 == 0) ? anim_extra[1] : anim_extra[2]))
+																		if (node_equals(nodeBit, (maskWord == 0) ? anim_extra[1] : anim_extra[2]))
 																		{
-																			index2 += 12;
+																			dataOffset += 12;
 																		}
-																		if (node_equals(index4, (bit3 == 0) ? anim_extra[5] : anim_extra[6]))
+																		if (node_equals(nodeBit, (maskWord == 0) ? anim_extra[5] : anim_extra[6]))
 																		{
-																			index2 += 4;
+																			dataOffset += 4;
 																		}
 																	}
 																}
-																anim_extra[11] = (uint)index2;
+																anim_extra[11] = (uint)dataOffset;
 																t2 = Functions.RawSerialize(anim_extra[10]);
 																Array.Copy(t2, 0, tdata,
 																		ind_off + 140, 4);
@@ -1166,10 +1166,10 @@ namespace TagExtractor.Script_Parser
 						output.Write(tdata);
 					}
 				
-				} catch (Exception ty)
+				} catch (Exception ex)
 				{
 					ConversionError ce = new ConversionError(t.Path + "." + t.TagClassLong,
-					                                         ty.Message + "\n" + ty.StackTrace);
+					                                         ex.Message + "\n" + ex.StackTrace);
 					
 					if (output != null) { output.Close(); }
 					if (File.Exists(tPath)) { File.Delete(tPath); }

@@ -43,7 +43,7 @@ namespace GarleTra.HEKPlus
 		private System.Windows.Forms.ListBox lstRequiredComponents;
 
 		private string[] ComponentDetails;
-		private System.Reflection.AssemblyName[] an;
+		private System.Reflection.AssemblyName[] referencedAssemblies;
 		#region Theming
 
 		/// <summary>
@@ -89,11 +89,11 @@ namespace GarleTra.HEKPlus
 
 			// Required Components
 
-			an = System.Reflection.Assembly.GetExecutingAssembly().GetReferencedAssemblies();
-			string[] lstRC = new string[an.Length];
-			for(int i = 0; i < an.Length; i++)
+			referencedAssemblies = System.Reflection.Assembly.GetExecutingAssembly().GetReferencedAssemblies();
+			string[] lstRC = new string[referencedAssemblies.Length];
+			for(int i = 0; i < referencedAssemblies.Length; i++)
 			{
-				lstRC[i] = an[i].Name;
+				lstRC[i] = referencedAssemblies[i].Name;
 			}
 
 			this.lstRequiredComponents.Items.AddRange(lstRC);
@@ -272,7 +272,7 @@ namespace GarleTra.HEKPlus
 			this.btnSysInfo.TabIndex = 2;
 			this.btnSysInfo.Text = "System Info";
 			this.visualStyleProvider1.SetVisualStyleSupport(this.btnSysInfo, true);
-			this.btnSysInfo.Click += new System.EventHandler(this.button2_Click);
+			this.btnSysInfo.Click += new System.EventHandler(this.btnSysInfo_Click);
 			// 
 			// btnCopyInfo
 			// 
@@ -285,7 +285,7 @@ namespace GarleTra.HEKPlus
 			this.btnCopyInfo.TabIndex = 1;
 			this.btnCopyInfo.Text = "Copy Info";
 			this.visualStyleProvider1.SetVisualStyleSupport(this.btnCopyInfo, true);
-			this.btnCopyInfo.Click += new System.EventHandler(this.button3_Click);
+			this.btnCopyInfo.Click += new System.EventHandler(this.btnCopyInfo_Click);
 			// 
 			// lstComponents
 			// 
@@ -295,7 +295,7 @@ namespace GarleTra.HEKPlus
 			this.lstComponents.Name = "lstComponents";
 			this.lstComponents.Size = new System.Drawing.Size(338, 110);
 			this.lstComponents.TabIndex = 0;
-			this.lstComponents.SelectedIndexChanged += new System.EventHandler(this.listBox1_SelectedIndexChanged);
+			this.lstComponents.SelectedIndexChanged += new System.EventHandler(this.lstComponents_SelectedIndexChanged);
 			// 
 			// tabControl2
 			// 
@@ -422,7 +422,7 @@ namespace GarleTra.HEKPlus
 
 		#endregion
 
-		private void listBox1_SelectedIndexChanged(object sender, System.EventArgs e)
+		private void lstComponents_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			RefreshCustomList();
 		}
@@ -463,7 +463,7 @@ namespace GarleTra.HEKPlus
 			btnCopyInfo.Invalidate();
 		}
 
-		private void button2_Click(object sender, System.EventArgs e)
+		private void btnSysInfo_Click(object sender, System.EventArgs e)
 		{
 			string sPath;
 
@@ -508,7 +508,7 @@ namespace GarleTra.HEKPlus
 			exeProcess.Dispose();
 		}
 
-		private void button3_Click(object sender, System.EventArgs e)
+		private void btnCopyInfo_Click(object sender, System.EventArgs e)
 		{
 			// This copies from whichever inner page is showing.
 			if(tabControl1.SelectedPage == tbpCustom)
@@ -546,7 +546,7 @@ namespace GarleTra.HEKPlus
 			if(this.lstRequiredComponents.SelectedIndex > -1)
 			{
 				btnCopyInfo.Enabled = true;
-				this.txtDetails.Text = an[this.lstRequiredComponents.SelectedIndex].FullName;
+				this.txtDetails.Text = referencedAssemblies[this.lstRequiredComponents.SelectedIndex].FullName;
 			}
 			else
 			{

@@ -23,11 +23,11 @@ namespace GarleTra.HEKPlus
 			Pressed = 2,
 			Hover = 4
 		}
-		public GoButton(Image st1, Image st2, Image st3) : base()
+		public GoButton(Image defaultImage, Image pressedImage, Image hoverImage) : base()
 		{
-			Default = st1;
-			Pressed = st2;
-			Hover = st3;
+			Default = defaultImage;
+			Pressed = pressedImage;
+			Hover = hoverImage;
 			this.Image = Default;
 		}
 		

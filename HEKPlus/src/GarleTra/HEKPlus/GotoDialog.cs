@@ -11,7 +11,7 @@ namespace GarleTra.HEKPlus
 	public class GotoDialog : System.Windows.Forms.Form
 	{
     private System.Windows.Forms.RadioButton rdoID;
-    private System.Windows.Forms.RadioButton radioButton1;
+    private System.Windows.Forms.RadioButton rdoOffset;
     private System.Windows.Forms.Button btnOK;
     private System.Windows.Forms.Button btnCancel;
     private System.Windows.Forms.GroupBox grpType;
@@ -31,10 +31,10 @@ namespace GarleTra.HEKPlus
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
-      // The assignment inside the expression checks rdoID, then gives radioButton1 the opposite
+      // The assignment inside the expression checks rdoID, then gives rdoOffset the opposite
       // state. A missing value reads as 0, which selects Tag Offset. The (int) cast assumes the
       // value was stored as a number, as btnOK_Click does.
-      radioButton1.Checked = !( rdoID.Checked = ((int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("GotoUseID", 0) == 1) );
+      rdoOffset.Checked = !( rdoID.Checked = ((int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("GotoUseID", 0) == 1) );
       // Setting rdoHex here fires rdoHex_CheckedChanged, which converts the designer's "0". The
       // saved value is loaded only afterwards because it is already in the saved radix and must
       // not be converted again.
@@ -65,7 +65,7 @@ namespace GarleTra.HEKPlus
     private void InitializeComponent()
     {
       this.rdoID = new System.Windows.Forms.RadioButton();
-      this.radioButton1 = new System.Windows.Forms.RadioButton();
+      this.rdoOffset = new System.Windows.Forms.RadioButton();
       this.btnOK = new System.Windows.Forms.Button();
       this.btnCancel = new System.Windows.Forms.Button();
       this.txtGoto = new System.Windows.Forms.TextBox();
@@ -88,14 +88,14 @@ namespace GarleTra.HEKPlus
       this.rdoID.Text = "Tag ID";
       this.visualStyleProvider1.SetVisualStyleSupport( this.rdoID, true );
       // 
-      // radioButton1
+      // rdoOffset
       // 
-      this.radioButton1.Location = new System.Drawing.Point( 8, 40 );
-      this.radioButton1.Name = "radioButton1";
-      this.radioButton1.Size = new System.Drawing.Size( 80, 16 );
-      this.radioButton1.TabIndex = 1;
-      this.radioButton1.Text = "Tag Offset";
-      this.visualStyleProvider1.SetVisualStyleSupport( this.radioButton1, true );
+      this.rdoOffset.Location = new System.Drawing.Point( 8, 40 );
+      this.rdoOffset.Name = "rdoOffset";
+      this.rdoOffset.Size = new System.Drawing.Size( 80, 16 );
+      this.rdoOffset.TabIndex = 1;
+      this.rdoOffset.Text = "Tag Offset";
+      this.visualStyleProvider1.SetVisualStyleSupport( this.rdoOffset, true );
       // 
       // btnOK
       // 
@@ -142,7 +142,7 @@ namespace GarleTra.HEKPlus
       // grpType
       // 
       this.grpType.Controls.Add( this.rdoID );
-      this.grpType.Controls.Add( this.radioButton1 );
+      this.grpType.Controls.Add( this.rdoOffset );
       this.grpType.Location = new System.Drawing.Point( 8, 8 );
       this.grpType.Name = "grpType";
       this.grpType.Size = new System.Drawing.Size( 96, 80 );

@@ -52,7 +52,7 @@ namespace GarleTra.HEKPlus {
 		private MapBrowse mpbMapBrowser;
 		private global::HEKPlus.HEKPlusNews hekpn;
 		private TD.SandBar.MenuButtonItem mnuViewMaps;
-		private TD.SandBar.ButtonItem buttonItem1;
+		private TD.SandBar.ButtonItem tbiViewMaps;
 		private TD.SandBar.MenuButtonItem mnuFileCloseAll;
 		private TD.SandBar.MenuButtonItem mnuHelpOpen;
 		private Timer tmrFixZOrder;
@@ -63,13 +63,13 @@ namespace GarleTra.HEKPlus {
 		private TD.SandBar.MenuButtonItem mnuSaveOutput;
 		private SaveFileDialog savSaveOutput;
 		private TD.SandBar.MenuButtonItem mnuToolsSettings;
-		private TD.SandBar.ButtonItem buttonItem2;
+		private TD.SandBar.ButtonItem tbiOptions;
 		private TD.SandBar.MenuButtonItem menuFileRecentClear;
 		private TD.SandBar.MenuButtonItem menuHelpCheckForUpdates;
 		private TD.SandBar.MenuButtonItem mnuToolsMapProtect;
 		private TD.SandBar.MenuButtonItem mnuViewWBShow;
-		private TD.SandBar.ButtonItem buttonItem3;
-		private TD.SandBar.MenuButtonItem menuButtonItem1;
+		private TD.SandBar.ButtonItem tbiViewStartPage;
+		private TD.SandBar.MenuButtonItem menuOutputGarleTra;
 		private TD.SandBar.MenuButtonItem mnuToolsPackageTool;
 		bool changedWindowLayout;
 		bool require_layout = false;
@@ -166,14 +166,14 @@ namespace GarleTra.HEKPlus {
 			this.menuOutputCopy = new TD.SandBar.MenuButtonItem();
 			this.menuOutputSelectAll = new TD.SandBar.MenuButtonItem();
 			this.mnuSaveOutput = new TD.SandBar.MenuButtonItem();
-			this.menuButtonItem1 = new TD.SandBar.MenuButtonItem();
+			this.menuOutputGarleTra = new TD.SandBar.MenuButtonItem();
 			this.txtOutput = new System.Windows.Forms.TextBox();
 			this.tbStandard = new TD.SandBar.ToolBar();
 			this.tbiOpen = new TD.SandBar.ButtonItem();
-			this.buttonItem1 = new TD.SandBar.ButtonItem();
-			this.buttonItem3 = new TD.SandBar.ButtonItem();
+			this.tbiViewMaps = new TD.SandBar.ButtonItem();
+			this.tbiViewStartPage = new TD.SandBar.ButtonItem();
 			this.tbiViewOutput = new TD.SandBar.ButtonItem();
-			this.buttonItem2 = new TD.SandBar.ButtonItem();
+			this.tbiOptions = new TD.SandBar.ButtonItem();
 			this.visualStyleProvider1 = new Skybound.VisualStyles.VisualStyleProvider();
 			this.stbStatusBar = new TD.SandBar.StatusBar();
 			this.sbiMain = new TD.SandBar.StatusBarItem();
@@ -281,12 +281,12 @@ namespace GarleTra.HEKPlus {
 			this.menuFileOpen.Image = ((System.Drawing.Image)(resources.GetObject("menuFileOpen.Image")));
 			this.menuFileOpen.Shortcut = System.Windows.Forms.Shortcut.CtrlO;
 			this.menuFileOpen.Text = "&Open...";
-			this.menuFileOpen.Activate += new System.EventHandler(this.menuButtonItem1_Activate);
+			this.menuFileOpen.Activate += new System.EventHandler(this.menuFileOpen_Activate);
 			// 
 			// menuFileClose
 			// 
 			this.menuFileClose.Text = "&Close";
-			this.menuFileClose.Activate += new System.EventHandler(this.menuButtonItem5_Activate);
+			this.menuFileClose.Activate += new System.EventHandler(this.menuFileClose_Activate);
 			// 
 			// mnuFileCloseAll
 			// 
@@ -301,7 +301,7 @@ namespace GarleTra.HEKPlus {
 			this.menuFileRecent.Items.AddRange(new TD.SandBar.ToolbarItemBase[] {
             this.menuFileRecentClear});
 			this.menuFileRecent.Text = "Recent &Maps";
-			this.menuFileRecent.Activate += new System.EventHandler(this.menuButtonItem10_Activate);
+			this.menuFileRecent.Activate += new System.EventHandler(this.menuFileRecent_Activate);
 			// 
 			// menuFileRecentClear
 			// 
@@ -324,7 +324,7 @@ namespace GarleTra.HEKPlus {
             this.mnuToolsMapProtect,
             this.mnuToolsPackageTool});
 			this.mnuTools.Text = "&Tools";
-			this.mnuTools.BeforePopup += new TD.SandBar.MenuItemBase.BeforePopupEventHandler(this.menuBarItemTools_BeforePopup);
+			this.mnuTools.BeforePopup += new TD.SandBar.MenuItemBase.BeforePopupEventHandler(this.mnuTools_BeforePopup);
 			// 
 			// menuToolsPlugins
 			// 
@@ -335,13 +335,13 @@ namespace GarleTra.HEKPlus {
 			// 
 			this.menuCustomize.BeginGroup = true;
 			this.menuCustomize.Text = "&Customize...";
-			this.menuCustomize.Activate += new System.EventHandler(this.menuButtonItem2_Activate);
+			this.menuCustomize.Activate += new System.EventHandler(this.menuCustomize_Activate);
 			// 
 			// mnuToolsSettings
 			// 
 			this.mnuToolsSettings.Image = ((System.Drawing.Image)(resources.GetObject("mnuToolsSettings.Image")));
 			this.mnuToolsSettings.Text = "&Options...";
-			this.mnuToolsSettings.Activate += new System.EventHandler(this.menuButtonItem1_Activate_1);
+			this.mnuToolsSettings.Activate += new System.EventHandler(this.mnuToolsSettings_Activate);
 			// 
 			// mnuToolsMapProtect
 			// 
@@ -383,7 +383,7 @@ namespace GarleTra.HEKPlus {
 			this.menuViewOutput.BeginGroup = true;
 			this.menuViewOutput.Image = ((System.Drawing.Image)(resources.GetObject("menuViewOutput.Image")));
 			this.menuViewOutput.Text = "&Output";
-			this.menuViewOutput.Activate += new System.EventHandler(this.menuButtonItem6_Activate);
+			this.menuViewOutput.Activate += new System.EventHandler(this.menuViewOutput_Activate);
 			// 
 			// menuViewAddinWindows
 			// 
@@ -439,13 +439,13 @@ namespace GarleTra.HEKPlus {
 			this.menuHelpCheckForUpdates.BeginGroup = true;
 			this.menuHelpCheckForUpdates.Icon = ((System.Drawing.Icon)(resources.GetObject("menuHelpCheckForUpdates.Icon")));
 			this.menuHelpCheckForUpdates.Text = "Chec&k for Updates";
-			this.menuHelpCheckForUpdates.Activate += new System.EventHandler(this.menuButtonItem1_Activate_2);
+			this.menuHelpCheckForUpdates.Activate += new System.EventHandler(this.menuHelpCheckForUpdates_Activate);
 			// 
 			// menuAbout
 			// 
 			this.menuAbout.BeginGroup = true;
 			this.menuAbout.Text = "&About Halo Editing Kit Plus...";
-			this.menuAbout.Activate += new System.EventHandler(this.menuButtonItem4_Activate);
+			this.menuAbout.Activate += new System.EventHandler(this.menuAbout_Activate);
 			// 
 			// ctxOutputMenu
 			// 
@@ -454,7 +454,7 @@ namespace GarleTra.HEKPlus {
             this.menuOutputCopy,
             this.menuOutputSelectAll,
             this.mnuSaveOutput,
-            this.menuButtonItem1});
+            this.menuOutputGarleTra});
 			this.ctxOutputMenu.Text = "(context menu) - Output";
 			this.ctxOutputMenu.BeforePopup += new TD.SandBar.MenuItemBase.BeforePopupEventHandler(this.ctxOutputMenu_BeforePopup);
 			// 
@@ -462,7 +462,7 @@ namespace GarleTra.HEKPlus {
 			// 
 			this.menuOutputClearWindow.Enabled = false;
 			this.menuOutputClearWindow.Text = "Clear Al&l";
-			this.menuOutputClearWindow.Activate += new System.EventHandler(this.menuButtonItem7_Activate);
+			this.menuOutputClearWindow.Activate += new System.EventHandler(this.menuOutputClearWindow_Activate);
 			// 
 			// menuOutputCopy
 			// 
@@ -486,12 +486,12 @@ namespace GarleTra.HEKPlus {
 			this.mnuSaveOutput.Text = "Save info";
 			this.mnuSaveOutput.Activate += new System.EventHandler(this.mnuSaveOutput_Activate);
 			// 
-			// menuButtonItem1
+			// menuOutputGarleTra
 			// 
-			this.menuButtonItem1.Font = new System.Drawing.Font("MS Gothic", 2.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-			this.menuButtonItem1.ForeColor = System.Drawing.SystemColors.ControlDark;
-			this.menuButtonItem1.Text = "Not an Easter Egg";
-			this.menuButtonItem1.Activate += new System.EventHandler(this.menuButtonItem1_Activate_3);
+			this.menuOutputGarleTra.Font = new System.Drawing.Font("MS Gothic", 2.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			this.menuOutputGarleTra.ForeColor = System.Drawing.SystemColors.ControlDark;
+			this.menuOutputGarleTra.Text = "Not an Easter Egg";
+			this.menuOutputGarleTra.Activate += new System.EventHandler(this.menuOutputGarleTra_Activate);
 			// 
 			// txtOutput
 			// 
@@ -518,10 +518,10 @@ namespace GarleTra.HEKPlus {
 			this.tbStandard.Guid = new System.Guid("d8de8d81-459d-438c-b5bf-e222c7727e26");
 			this.tbStandard.Items.AddRange(new TD.SandBar.ToolbarItemBase[] {
             this.tbiOpen,
-            this.buttonItem1,
-            this.buttonItem3,
+            this.tbiViewMaps,
+            this.tbiViewStartPage,
             this.tbiViewOutput,
-            this.buttonItem2});
+            this.tbiOptions});
 			this.tbStandard.Location = new System.Drawing.Point(2, 23);
 			this.tbStandard.Name = "tbStandard";
 			this.tbStandard.Size = new System.Drawing.Size(153, 26);
@@ -534,18 +534,18 @@ namespace GarleTra.HEKPlus {
 			this.tbiOpen.Image = ((System.Drawing.Image)(resources.GetObject("tbiOpen.Image")));
 			this.tbiOpen.ToolTipText = "Open";
 			// 
-			// buttonItem1
+			// tbiViewMaps
 			// 
-			this.buttonItem1.BeginGroup = true;
-			this.buttonItem1.BuddyMenu = this.mnuViewMaps;
-			this.buttonItem1.Image = ((System.Drawing.Image)(resources.GetObject("buttonItem1.Image")));
-			this.buttonItem1.ToolTipText = "Map Explorer";
+			this.tbiViewMaps.BeginGroup = true;
+			this.tbiViewMaps.BuddyMenu = this.mnuViewMaps;
+			this.tbiViewMaps.Image = ((System.Drawing.Image)(resources.GetObject("tbiViewMaps.Image")));
+			this.tbiViewMaps.ToolTipText = "Map Explorer";
 			// 
-			// buttonItem3
+			// tbiViewStartPage
 			// 
-			this.buttonItem3.BuddyMenu = this.mnuViewWBShow;
-			this.buttonItem3.Image = ((System.Drawing.Image)(resources.GetObject("buttonItem3.Image")));
-			this.buttonItem3.ToolTipText = "Start Page";
+			this.tbiViewStartPage.BuddyMenu = this.mnuViewWBShow;
+			this.tbiViewStartPage.Image = ((System.Drawing.Image)(resources.GetObject("tbiViewStartPage.Image")));
+			this.tbiViewStartPage.ToolTipText = "Start Page";
 			// 
 			// tbiViewOutput
 			// 
@@ -553,12 +553,12 @@ namespace GarleTra.HEKPlus {
 			this.tbiViewOutput.Image = ((System.Drawing.Image)(resources.GetObject("tbiViewOutput.Image")));
 			this.tbiViewOutput.ToolTipText = "Output";
 			// 
-			// buttonItem2
+			// tbiOptions
 			// 
-			this.buttonItem2.BeginGroup = true;
-			this.buttonItem2.BuddyMenu = this.mnuToolsSettings;
-			this.buttonItem2.Image = ((System.Drawing.Image)(resources.GetObject("buttonItem2.Image")));
-			this.buttonItem2.ToolTipText = "Options";
+			this.tbiOptions.BeginGroup = true;
+			this.tbiOptions.BuddyMenu = this.mnuToolsSettings;
+			this.tbiOptions.Image = ((System.Drawing.Image)(resources.GetObject("tbiOptions.Image")));
+			this.tbiOptions.ToolTipText = "Options";
 			// 
 			// stbStatusBar
 			// 
@@ -613,7 +613,7 @@ namespace GarleTra.HEKPlus {
 			this.pbProgressBar.Size = new System.Drawing.Size(337, 17);
 			this.pbProgressBar.TabIndex = 3;
 			this.pbProgressBar.Visible = false;
-			this.pbProgressBar.VisibleChanged += new System.EventHandler(this.progressBar1_VisibleChanged);
+			this.pbProgressBar.VisibleChanged += new System.EventHandler(this.pbProgressBar_VisibleChanged);
 			// 
 			// dockContainer1
 			// 
@@ -632,7 +632,7 @@ namespace GarleTra.HEKPlus {
 			// 
 			this.tmrFixZOrder.Enabled = true;
 			this.tmrFixZOrder.Interval = 1;
-			this.tmrFixZOrder.Tick += new System.EventHandler(this.timer1_Tick);
+			this.tmrFixZOrder.Tick += new System.EventHandler(this.tmrFixZOrder_Tick);
 			// 
 			// savSaveOutput
 			// 
@@ -665,7 +665,7 @@ namespace GarleTra.HEKPlus {
 
 		}
 
-		void menuButtonItem2_Activate(object sender, EventArgs e) {
+		void menuCustomize_Activate(object sender, EventArgs e) {
 			ViewCustomize cst = new ViewCustomize();
 			this.AddOwnedForm(cst);
 			cst.ShowDialog();
@@ -684,7 +684,7 @@ namespace GarleTra.HEKPlus {
 			ApplicationSettings.LocalSettings.HEKPlusRegistryKey.SetValue("UseTabs", (this.objHost.LocalSettings.SetMDINextStart ? 0 : 1)); //has to be this way for comparing in constructor
 			this.stbStatusBar.Visible = ((int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("ShowStatusbar", (1)) == 1 ? true : false);
 		}
-		void menuButtonItem1_Activate(object sender, EventArgs e) {
+		void menuFileOpen_Activate(object sender, EventArgs e) {
 			string defaultDir = "";
 			// The default folder comes from the Halo install path in the registry. A MapsFolder
 			// setting overrides it, and the default stays empty when Halo is not registered.
@@ -759,11 +759,11 @@ namespace GarleTra.HEKPlus {
 			}
 			ShowMapBrowser();
 		}
-		void menuButtonItem4_Activate(object sender, EventArgs e) {
-			About xyzabc;
+		void menuAbout_Activate(object sender, EventArgs e) {
+			About about;
 			if (Plugins == null) {
-				xyzabc = new About();
-				xyzabc.ShowDialog(this);
+				about = new About();
+				about.ShowDialog(this);
 			} else {
 				string[] names = new string[Plugins.Length];
 				string[] details = new string[Plugins.Length];
@@ -773,18 +773,18 @@ namespace GarleTra.HEKPlus {
 					details[i] = Plugins[i].Plugin.Details;
 					icons[i] = Plugins[i].Plugin.Icon;
 				}
-				xyzabc = new About(names, details, icons);
-				xyzabc.ShowDialog(this);
+				about = new About(names, details, icons);
+				about.ShowDialog(this);
 			}
 		}
-		void mapBrowser1_MapChange(object sender, EventArgs e) {
+		void mpbMapBrowser_MapChange(object sender, EventArgs e) {
 			Map = mpbMapBrowser.CurrentMap;
 			if (Map != null) {
 				this.Text = "Halo Editing Kit Plus - " + Map.MapName;
 			} else
 				this.Text = "Halo Editing Kit Plus";
 		}
-		private void progressBar1_VisibleChanged(object sender, System.EventArgs e) {
+		private void pbProgressBar_VisibleChanged(object sender, System.EventArgs e) {
 			sbiProgressBar.Visible = pbProgressBar.Visible;
 			stbStatusBar.Update();
 		}
@@ -810,7 +810,7 @@ namespace GarleTra.HEKPlus {
 				mpbMapBrowser.RemoveMap(Map);
 			}
 		}
-		void menuButtonItem5_Activate(object sender, EventArgs e) {
+		void menuFileClose_Activate(object sender, EventArgs e) {
 			// "Close" closes the current map only when the Map Explorer host is the active window
 			// or tab. When the last map goes, its host closes too. Otherwise the active child or
 			// tabbed document is closed.
@@ -829,7 +829,7 @@ namespace GarleTra.HEKPlus {
 				sandDockManager1.ActiveTabbedDocument.Close();
 			}
 		}
-		void menuButtonItem10_Activate(object sender, EventArgs e) {
+		void menuFileRecent_Activate(object sender, EventArgs e) {
 
 		}
 		public void OpenMap(string[] filenames) {
@@ -950,7 +950,7 @@ namespace GarleTra.HEKPlus {
 			ap.Plugin.Unload();
 		}
 
-		private void menuButtonItem6_Activate(object sender, EventArgs e) {
+		private void menuViewOutput_Activate(object sender, EventArgs e) {
 			dcwOutput.Open();
 			dcwOutput.Select();
 		}
@@ -990,7 +990,7 @@ namespace GarleTra.HEKPlus {
 		/// The Tools menu is rebuilt on every popup so that items added by ToolMenuShown handlers
 		/// do not pile up. The first item a handler adds starts a new group.
 		/// </summary>
-		void menuBarItemTools_BeforePopup(object sender, TD.SandBar.MenuPopupEventArgs e) {
+		void mnuTools_BeforePopup(object sender, TD.SandBar.MenuPopupEventArgs e) {
 			mnuTools.Items.Clear();
 			mnuTools.Items.Add(menuToolsPlugins);
 			mnuTools.Items.Add(menuCustomize);
@@ -1019,7 +1019,7 @@ namespace GarleTra.HEKPlus {
 			}
 		}
 
-		void menuButtonItem7_Activate(object sender, System.EventArgs e) {
+		void menuOutputClearWindow_Activate(object sender, System.EventArgs e) {
 			txtOutput.Clear();
 		}
 
@@ -1137,7 +1137,7 @@ namespace GarleTra.HEKPlus {
 			this.mpbMapBrowser.EnterMenuLoop += new System.EventHandler(this.mnuBarMain_EnterMenuLoop);
 			this.mpbMapBrowser.ExitMenuLoop += new System.EventHandler(this.mnuBarMain_ExitMenuLoop);
 			this.visualStyleProvider1.SetVisualStyleSupport(this.mpbMapBrowser, true);
-			this.mpbMapBrowser.MapChange += new System.EventHandler(this.mapBrowser1_MapChange);
+			this.mpbMapBrowser.MapChange += new System.EventHandler(this.mpbMapBrowser_MapChange);
 		}
 		void ShowMapBrowser() {
 			if (mpbMapBrowser.Parent == null) {
@@ -1165,9 +1165,9 @@ namespace GarleTra.HEKPlus {
 			hekpn.DockPadding.All = 2;
 			hekpn.Location = new System.Drawing.Point(0, 0);
 			hekpn.Name = "hekpn";
-			hekpn.OpenMapCalled += new System.EventHandler(menuButtonItem1_Activate);
+			hekpn.OpenMapCalled += new System.EventHandler(menuFileOpen_Activate);
 			hekpn.OpenChosenMapCalled += new global::HEKPlus.HEKPlusNews.HEKPlusMRUEventHandler(hekpn_OpenChosenMapCalled);
-			hekpn.CheckForUpdatesClicked += new EventHandler(this.menuButtonItem1_Activate_2);
+			hekpn.CheckForUpdatesClicked += new EventHandler(this.menuHelpCheckForUpdates_Activate);
 			hekpn.TabIndex = 2;
 			this.visualStyleProvider1.SetVisualStyleSupport(hekpn, true);
 		}
@@ -1268,7 +1268,7 @@ namespace GarleTra.HEKPlus {
 		/// its edge to the back. The timer disables itself once every edge lines up, and
 		/// DockingFinished turns it back on.
 		/// </summary>
-		private void timer1_Tick(object sender, System.EventArgs e) {
+		private void tmrFixZOrder_Tick(object sender, System.EventArgs e) {
 			//this timer has to be used since you can't find out when the docking manager has changed the zorder of a control manually.
 
 			require_layout = false;
@@ -1391,7 +1391,7 @@ namespace GarleTra.HEKPlus {
 			frm.ShowDialog();
 		}
 
-		private void menuButtonItem1_Activate_1(object sender, System.EventArgs e) {
+		private void mnuToolsSettings_Activate(object sender, System.EventArgs e) {
 			ShowOptions(null);
 		}
 
@@ -1416,7 +1416,7 @@ namespace GarleTra.HEKPlus {
 			else
 				menuFileClose.Text = "&Close";
 		}
-		private void menuButtonItem1_Activate_2(object sender, EventArgs e) {
+		private void menuHelpCheckForUpdates_Activate(object sender, EventArgs e) {
 			// The updater gets the running product version as its single argument.
 			System.Diagnostics.Process.Start(Application.StartupPath + "\\HEKPlusUpdater.exe", Application.ProductVersion);
 		}
@@ -1445,7 +1445,7 @@ namespace GarleTra.HEKPlus {
 			}
 		}
 
-		private void menuButtonItem1_Activate_3(object sender, EventArgs e) {
+		private void menuOutputGarleTra_Activate(object sender, EventArgs e) {
 			GarleTraForm frm = new GarleTraForm();
 			frm.ShowDialog();
 		}

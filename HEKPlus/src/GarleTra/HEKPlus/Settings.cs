@@ -76,19 +76,19 @@ namespace GarleTra.HEKPlus
 			// throws.
 			get{return new Version( Application.ProductVersion);}
 		}
-		private EventHandler k;
+		private EventHandler updateHandlers;
 		
 		/// <summary>
 		/// Adding and removing handlers locks this instance so concurrent changes do not lose a
 		/// handler.
 		/// </summary>
-		public event EventHandler Update { add { lock(this){ k = (EventHandler)System.Delegate.Combine(k, value); }} remove { lock(this){ k = (EventHandler)System.Delegate.Remove(k, value); } } }
+		public event EventHandler Update { add { lock(this){ updateHandlers = (EventHandler)System.Delegate.Combine(updateHandlers, value); }} remove { lock(this){ updateHandlers = (EventHandler)System.Delegate.Remove(updateHandlers, value); } } }
 	
 		protected void OnUpdate(EventArgs e)
 		{
 			// The sender is always null, so handlers cannot tell which settings object raised the
 			// event.
-			if(k != null)k(null, e);
+			if(updateHandlers != null)updateHandlers(null, e);
 		}
 		
 		public void PerformUpdate()

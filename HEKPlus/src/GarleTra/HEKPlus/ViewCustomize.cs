@@ -188,7 +188,7 @@ namespace GarleTra.HEKPlus
 			this.prgPropertyGrid.Text = "propertyGrid1";
 			this.prgPropertyGrid.ViewBackColor = System.Drawing.SystemColors.Window;
 			this.prgPropertyGrid.ViewForeColor = System.Drawing.SystemColors.WindowText;
-			this.prgPropertyGrid.PropertyValueChanged += new System.Windows.Forms.PropertyValueChangedEventHandler(this.propertyGrid1_PropertyValueChanged);
+			this.prgPropertyGrid.PropertyValueChanged += new System.Windows.Forms.PropertyValueChangedEventHandler(this.prgPropertyGrid_PropertyValueChanged);
 			// 
 			// oobPropertyObject
 			// 
@@ -461,7 +461,7 @@ namespace GarleTra.HEKPlus
 			this.btnResetPreview.Size = new System.Drawing.Size(88, 23);
 			this.btnResetPreview.TabIndex = 1;
 			this.btnResetPreview.Text = "Reset Preview";
-			this.btnResetPreview.Click += new System.EventHandler(this.button2_Click);
+			this.btnResetPreview.Click += new System.EventHandler(this.btnResetPreview_Click);
 			// 
 			// btnShowHidePreview
 			// 
@@ -471,7 +471,7 @@ namespace GarleTra.HEKPlus
 			this.btnShowHidePreview.Size = new System.Drawing.Size(128, 23);
 			this.btnShowHidePreview.TabIndex = 0;
 			this.btnShowHidePreview.Text = "Hide / Show Preview";
-			this.btnShowHidePreview.Click += new System.EventHandler(this.button5_Click);
+			this.btnShowHidePreview.Click += new System.EventHandler(this.btnShowHidePreview_Click);
 			// 
 			// pnlMainFormPanel
 			// 
@@ -514,7 +514,7 @@ namespace GarleTra.HEKPlus
 			this.btnApply.Size = new System.Drawing.Size(72, 23);
 			this.btnApply.TabIndex = 3;
 			this.btnApply.Text = "Apply";
-			this.btnApply.Click += new System.EventHandler(this.bntApply_Click);
+			this.btnApply.Click += new System.EventHandler(this.btnApply_Click);
 			// 
 			// btnOk
 			// 
@@ -525,7 +525,7 @@ namespace GarleTra.HEKPlus
 			this.btnOk.Size = new System.Drawing.Size(72, 23);
 			this.btnOk.TabIndex = 1;
 			this.btnOk.Text = "OK";
-			this.btnOk.Click += new System.EventHandler(this.button3_Click);
+			this.btnOk.Click += new System.EventHandler(this.btnOk_Click);
 			// 
 			// btnCancel
 			// 
@@ -545,7 +545,7 @@ namespace GarleTra.HEKPlus
 			this.btnDefault.Size = new System.Drawing.Size(64, 23);
 			this.btnDefault.TabIndex = 0;
 			this.btnDefault.Text = "Default";
-			this.btnDefault.Click += new System.EventHandler(this.button4_Click);
+			this.btnDefault.Click += new System.EventHandler(this.btnDefault_Click);
 			// 
 			// ViewCustomize
 			// 
@@ -577,7 +577,7 @@ namespace GarleTra.HEKPlus
 		}
 		#endregion
 
-		private void button2_Click(object sender, System.EventArgs e)
+		private void btnResetPreview_Click(object sender, System.EventArgs e)
 		{
 			// Set Layout
 			Assembly asm = Assembly.GetExecutingAssembly();
@@ -600,7 +600,7 @@ namespace GarleTra.HEKPlus
 			}
 		}
 
-		private void propertyGrid1_PropertyValueChanged(object s, System.Windows.Forms.PropertyValueChangedEventArgs e)
+		private void prgPropertyGrid_PropertyValueChanged(object s, System.Windows.Forms.PropertyValueChangedEventArgs e)
 		{
 			// Activate apply button
 			this.applied = false;
@@ -642,7 +642,7 @@ namespace GarleTra.HEKPlus
 			}
 		}
 
-		private void button4_Click(object sender, System.EventArgs e)
+		private void btnDefault_Click(object sender, System.EventArgs e)
 		{
 			// Activate apply button, as a change in the grid does
 			this.applied = false;
@@ -667,7 +667,7 @@ namespace GarleTra.HEKPlus
 			this.prgPropertyGrid.SelectedObject = this.oobPropertyObject;
 		}
 
-		private void button5_Click(object sender, System.EventArgs e)
+		private void btnShowHidePreview_Click(object sender, System.EventArgs e)
 		{
 			// Set show and hide layout
 			if(this.btnShowHidePreview.Tag == null || (int)this.btnShowHidePreview.Tag == 0)
@@ -686,7 +686,7 @@ namespace GarleTra.HEKPlus
 			}
 		}
 
-		private void button3_Click(object sender, System.EventArgs e)
+		private void btnOk_Click(object sender, System.EventArgs e)
 		{
 			// Check apply
 			if(!this.applied)
@@ -699,7 +699,7 @@ namespace GarleTra.HEKPlus
 			this.DialogResult = DialogResult.OK;
 		}
 
-		private void bntApply_Click(object sender, System.EventArgs e)
+		private void btnApply_Click(object sender, System.EventArgs e)
 		{
 			// Deactivate apply button
 			this.applied = true;

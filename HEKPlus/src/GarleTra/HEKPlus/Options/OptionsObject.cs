@@ -101,7 +101,7 @@ namespace GarleTra.HEKPlus.Options
 		/// The default here matches the DefaultValue attribute, so the property grid shows it as
 		/// unchanged.
 		/// </summary>
-		private DockingManager layout = DockingManager.Standard;
+		private DockingManager dockingManager = DockingManager.Standard;
 		/// <summary>
 		/// Indicates the method of user interaction during a docking operation.
 		/// </summary>
@@ -112,12 +112,12 @@ namespace GarleTra.HEKPlus.Options
 		{
 			get
 			{
-				return layout;
+				return dockingManager;
 			}
 
 			set
 			{
-				layout = value;
+				dockingManager = value;
 			}
 		}
 
