@@ -65,7 +65,7 @@ namespace TagExtractor
 			tceq.ExtractStart += new EventHandler(tceq_ExtractStart);
 			tceq.LoadOptions += new EventHandler(tceq_LoadOptions);
 			System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
-			System.Drawing.Image img = System.Drawing.Image.FromStream( assembly.GetManifestResourceStream(assembly.GetName().Name.ToString() + ".Resources.icon_small.png"));
+			System.Drawing.Image img = System.Drawing.Image.FromStream( assembly.GetManifestResourceStream(assembly.GetName().Name + ".Resources.icon_small.png"));
 			pWindow = new PluginWindow(tceq, "Tag Extraction Queue", PluginWindow.WindowType.Dockable, img);
 			pWindow.OptionsButton = false;
 			pWindow.SupportDragDrop = true;
@@ -75,7 +75,7 @@ namespace TagExtractor
 			itemAddToQueue.Text = "Add to Extraction Queue";
 			itemAddToQueue.Activate += new EventHandler(AddItemsToQueue);
 			itemAddToQueue.BeginGroup = true;
-			itemAddToQueue.Image = (System.Drawing.Image)img;
+			itemAddToQueue.Image = img;
 			
 			itemExtractNow = new TD.SandBar.MenuButtonItem();
 			itemExtractNow.Text = "Extract To...";
@@ -140,12 +140,9 @@ namespace TagExtractor
 							File.Delete(dlg.BinFile);
 						}
 						Script_Parser.ScriptToBinary conv = new TagExtractor.Script_Parser.ScriptToBinary();
-						uint scrid;
-						string scr = dlg.XmlFile;
 						// Keeps only the file name; its first four characters become the script
 						// id, so the XML file name must be at least four characters long.
-						scr = Path.GetFileName(scr);
-						scrid = Functions.StringToUInt(scr.Substring(0,4));
+						uint scrid = Functions.StringToUInt(Path.GetFileName(dlg.XmlFile).Substring(0,4));
 						conv.ConvertScript(scrid, File.OpenRead(dlg.XmlFile), File.Create(dlg.BinFile));
 
 						//parse the binary file and show the result
@@ -155,7 +152,7 @@ namespace TagExtractor
 							System.IO.BinaryReader stream = new System.IO.BinaryReader(File.OpenRead(dlg.BinFile));
 							scriptparser.Read(stream);
 							stream.Close();
-							Script_Parser.ConversionScript.CommandStruct currentstruct = (Script_Parser.ConversionScript.CommandStruct)scriptparser.FirstCommand;
+							Script_Parser.ConversionScript.CommandStruct currentstruct = scriptparser.FirstCommand;
 							Globals.Host.MainForm.Output("[" + currentstruct.GetType().ToString() + "]\r\n");
 							uint scroffset = 0;
 							bool donesearching = true;
@@ -255,9 +252,9 @@ namespace TagExtractor
 				ArrayList tagssel = new ArrayList();
 				foreach (ListViewItemEx item in Globals.Host.MapBrowser.SelectedItems)
 				{
-					// Type 0 entries are groups or folders and expand to every tag ID they
+					// Folder entries are groups or folders and expand to every tag ID they
 					// contain; any other entry is a single tag.
-					if (item.Type == 0)
+					if (item.Type == ListViewItemExType.Folder)
 					{
 						uint[] itags;
 						if (item.IsTagGroup)
@@ -280,7 +277,7 @@ namespace TagExtractor
 						tagssel.Add(item.TagID);
 					}
 				}
-				Script_Parser.ScriptParser parser = new TagExtractor.Script_Parser.ScriptParser(et.ExtractToFolder,(Map)Globals.Host.MapBrowser.CurrentMap,(uint[])tagssel.ToArray(typeof(uint)));
+				Script_Parser.ScriptParser parser = new TagExtractor.Script_Parser.ScriptParser(et.ExtractToFolder,Globals.Host.MapBrowser.CurrentMap,(uint[])tagssel.ToArray(typeof(uint)));
 				parser.Recursive = et.UseRecursive; //extract dependents
 				parser.UseOriginalFolderNames = et.UseOriginalFolders;
 				parser.RenameDuplicateTags = et.RenameDuplicates;
@@ -312,8 +309,7 @@ namespace TagExtractor
 		{
 			get
 			{
-				PluginWindow[] ret = {pWindow};
-				return ret;
+				return new PluginWindow[] {pWindow};
 			}
 		}
 		/// <summary>
@@ -400,7 +396,7 @@ namespace TagExtractor
 			get
 			{
 				System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
-				return new System.Drawing.Icon(assembly.GetManifestResourceStream(assembly.GetName().Name.ToString() + ".Resources.HTC.ico"),32,32);
+				return new System.Drawing.Icon(assembly.GetManifestResourceStream(assembly.GetName().Name + ".Resources.HTC.ico"),32,32);
 			}
 		}
 		/// <summary>
@@ -521,16 +517,16 @@ namespace TagExtractor
 				}
 				lvi.Selected = true;
 				tceq.Update();
-				if (lvi.Type == 0)
+				if (lvi.Type == ListViewItemExType.Folder)
 				{
 					ArrayList tagsids = new ArrayList();
 					if (lvi.IsTagGroup)
 					{
-						tagsids.AddRange((uint[])Globals.Host.MapBrowser.AllTagIDsInGroup((Map)lvi.Tag,Functions.StringToUInt(lvi.Text.Substring(1,4))));
+						tagsids.AddRange(Globals.Host.MapBrowser.AllTagIDsInGroup((Map)lvi.Tag,Functions.StringToUInt(lvi.Text.Substring(1,4))));
 					}
 					else
 					{
-						tagsids.AddRange((uint[])Globals.Host.MapBrowser.AllTagIDsInFolder((Map)lvi.Tag,lvi.Path));
+						tagsids.AddRange(Globals.Host.MapBrowser.AllTagIDsInFolder((Map)lvi.Tag,lvi.Path));
 					}
 					Script_Parser.ScriptParser parser = new TagExtractor.Script_Parser.ScriptParser(etf,(Map)lvi.Tag,(uint[])tagsids.ToArray(typeof(uint)),lvi.Checked);
 					// Queue extraction always keeps the map's original folder names and never

@@ -625,7 +625,7 @@ namespace TagExtractor.Script_Parser
 							}
 						} else {
 							data_Block root = new data_Block();
-							root.command = (ConversionScript.CommandStruct)con.FirstCommand;
+							root.command = con.FirstCommand;
 							root.offset = t.MetaDataOffset;
 							root.elementCount = 1;
 							

@@ -370,8 +370,8 @@ namespace GarleTra.HEKPlus
 
       if ( isValid )
       {
-        ApplicationSettings.LocalSettings.HEKPlusRegistryKey.SetValue( "GotoUseID", ( rdoID.Checked == true ? 1 : 0 ) );
-        ApplicationSettings.LocalSettings.HEKPlusRegistryKey.SetValue( "GotoUseHex", ( rdoHex.Checked == true ? 1 : 0 ) );
+        ApplicationSettings.LocalSettings.HEKPlusRegistryKey.SetValue( "GotoUseID", ( rdoID.Checked ? 1 : 0 ) );
+        ApplicationSettings.LocalSettings.HEKPlusRegistryKey.SetValue( "GotoUseHex", ( rdoHex.Checked ? 1 : 0 ) );
         // The text is stored in the radix saved just above, which the constructor restores first.
         ApplicationSettings.LocalSettings.HEKPlusRegistryKey.SetValue( "GotoDefaultValue", txtGoto.Text );
         // btnOK has no DialogResult of its own, so invalid input leaves the dialog open.

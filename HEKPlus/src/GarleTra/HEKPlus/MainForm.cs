@@ -81,7 +81,7 @@ namespace GarleTra.HEKPlus {
 			ApplicationSettings.LocalSettings.Update += new System.EventHandler(this.UpdateInterfaceFromLocalSettings);
 			// The registry stores "UseTabs", so 1 (the default) means tabbed documents and UseMDI
 			// is false; any other value selects MDI child windows.
-			ApplicationSettings.LocalSettings.UseMDI = ((int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("UseTabs", (1)) == 1 ? false : true);
+			ApplicationSettings.LocalSettings.UseMDI = (int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("UseTabs", 1) != 1;
 			ApplicationSettings.LocalSettings.SetMDINextStart = ApplicationSettings.LocalSettings.UseMDI;
 			// The MDI/tab mode is fixed here at construction; later settings changes only record
 			// SetMDINextStart for the next launch.
@@ -89,7 +89,7 @@ namespace GarleTra.HEKPlus {
 			if (!ApplicationSettings.LocalSettings.UseMDI) {
 				mnuWindow.MdiWindowList = false;
 			}
-			this.stbStatusBar.Visible = ((int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("ShowStatusbar", (1)) == 1 ? true : false);
+			this.stbStatusBar.Visible = (int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("ShowStatusbar", 1) == 1;
 			CreateWebBrowser();
 			CreateMapBrowser();
 			LoadPlugins(Plugins);
@@ -98,7 +98,7 @@ namespace GarleTra.HEKPlus {
 		void UpdateMRU() {
 			menuFileRecent.Enabled = false;
 			menuFileRecent.Items.Clear();
-			int count = (int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("MRUCount", (4));
+			int count = (int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("MRUCount", 4);
 			for (int i = 0; i < count; i++) {
 				string mrudirectory = (string)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("MRUItem" + i, null);
 				if (mrudirectory != null) {
@@ -682,7 +682,7 @@ namespace GarleTra.HEKPlus {
 			// SetMDINextStart is persisted but UseMDI and IsMdiContainer are left as they are, so
 			// a mode change takes effect only after restart.
 			ApplicationSettings.LocalSettings.HEKPlusRegistryKey.SetValue("UseTabs", (this.objHost.LocalSettings.SetMDINextStart ? 0 : 1)); //has to be this way for comparing in constructor
-			this.stbStatusBar.Visible = ((int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("ShowStatusbar", (1)) == 1 ? true : false);
+			this.stbStatusBar.Visible = (int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("ShowStatusbar", 1) == 1;
 		}
 		void menuFileOpen_Activate(object sender, EventArgs e) {
 			string defaultDir = "";
@@ -700,7 +700,7 @@ namespace GarleTra.HEKPlus {
 		}
 		public void OpenMap(string filename) {
 			// Update the recent file list
-			int count = (int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("MRUCount", (4));
+			int count = (int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("MRUCount", 4);
 			ArrayList mrudirectories = new ArrayList();
 			// Runs count + 1 times: slot 0 is the file being opened and slots 1..count are the
 			// stored MRUItem0..MRUItem(count-1). An entry seen again is moved to the front. With
@@ -792,8 +792,7 @@ namespace GarleTra.HEKPlus {
 			ShowWebBrowser();
 		}
 		void onMapOutput(object sender, GarleTra.HEKPlus.HaloMapIO.Map.OutputStringEventArgs e) {
-			int ll;
-			if ((ll = txtOutput.Lines.Length) >= 20) {
+			if (txtOutput.Lines.Length >= 20) {
 				string[] x = new string[20];
 				Array.Copy(txtOutput.Lines, x, 20);
 				txtOutput.Clear();
@@ -878,8 +877,8 @@ namespace GarleTra.HEKPlus {
 					bw.Write(ap.PluginClassData.ClassName);
 					// Assumes the assembly path starts with StartupPath\Plugins\; only the part
 					// after that prefix is stored.
-					bw.Write((string)ap.PluginClassData.AssemblyPath.Remove(0, (Application.StartupPath + "\\Plugins\\").Length));
-					bw.Write((string)ap.Plugin.Name);
+					bw.Write(ap.PluginClassData.AssemblyPath.Remove(0, (Application.StartupPath + "\\Plugins\\").Length));
+					bw.Write(ap.Plugin.Name);
 					if (ap.PluginWindows == null) {
 						bw.Write(0);
 					} else {
@@ -1146,9 +1145,9 @@ namespace GarleTra.HEKPlus {
 				// host gets a copy of that image as its tab image.
 				if (c.GetType() == typeof(System.Windows.Forms.Form)) {
 					((Form)c).Size = new System.Drawing.Size(640, 480);
-					((Form)c).Icon = (Icon)System.Drawing.Icon.FromHandle(new Bitmap((Image)mnuViewMaps.Image).GetHicon()).Clone();
+					((Form)c).Icon = (Icon)System.Drawing.Icon.FromHandle(new Bitmap(mnuViewMaps.Image).GetHicon()).Clone();
 				} else
-					((TD.SandDock.TabbedDocument)c).TabImage = (Image)((Image)mnuViewMaps.Image.Clone());
+					((TD.SandDock.TabbedDocument)c).TabImage = (Image)mnuViewMaps.Image.Clone();
 			} else {
 				Control c = mpbMapBrowser.Parent;
 				if (c.GetType() == typeof(System.Windows.Forms.Form)) {
@@ -1177,9 +1176,9 @@ namespace GarleTra.HEKPlus {
 				Control c = AddWindow(hekpn, "Start Page");
 				if (c.GetType() == typeof(System.Windows.Forms.Form)) {
 					((Form)c).Size = new System.Drawing.Size(640, 480);
-					((Form)c).Icon = (Icon)System.Drawing.Icon.FromHandle(new Bitmap((Image)mnuViewWBShow.Image).GetHicon()).Clone();
+					((Form)c).Icon = (Icon)System.Drawing.Icon.FromHandle(new Bitmap(mnuViewWBShow.Image).GetHicon()).Clone();
 				} else
-					((TD.SandDock.TabbedDocument)c).TabImage = (Image)((Image)mnuViewWBShow.Image.Clone());
+					((TD.SandDock.TabbedDocument)c).TabImage = (Image)mnuViewWBShow.Image.Clone();
 			} else {
 				Control c = hekpn.Parent;
 				if (c.GetType() == typeof(System.Windows.Forms.Form)) {
@@ -1203,8 +1202,7 @@ namespace GarleTra.HEKPlus {
         {
             if (mpbMapBrowser.Parent == sender && mpbMapBrowser.Maps.Count > 0)
             {
-                DialogResult r;
-                if ((r = MessageBox.Show("All maps will be closed, are you sure you would like to continue?", "Map Browser", MessageBoxButtons.YesNo, MessageBoxIcon.Question)) == DialogResult.Yes)
+                if (MessageBox.Show("All maps will be closed, are you sure you would like to continue?", "Map Browser", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     CloseAllMaps();
                 else
                     return true;
@@ -1400,7 +1398,7 @@ namespace GarleTra.HEKPlus {
 		/// File menu opens.
 		/// </summary>
 		private void menuFileRecentClear_Activate(object sender, System.EventArgs e) {
-			int count = (int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("MRUCount", (4));
+			int count = (int)ApplicationSettings.LocalSettings.HEKPlusRegistryKey.GetValue("MRUCount", 4);
 			for (int i = 0; i < count; i++) {
 				ApplicationSettings.LocalSettings.HEKPlusRegistryKey.DeleteValue("MRUItem" + i, false);
 			}
@@ -1423,10 +1421,6 @@ namespace GarleTra.HEKPlus {
 
 		private void mnuToolsMapProtect_Activate(object sender, EventArgs e) {
 			MapProtector.MapProtectorForm mpForm = new GarleTra.HEKPlus.MapProtector.MapProtectorForm();
-			string[] mapFilenames = new string[mpbMapBrowser.Maps.Count];
-			for (int mapIndex = 0; mapIndex < mpbMapBrowser.Maps.Count; mapIndex++) {
-				mapFilenames[mapIndex] = ((HaloMapIO.Map)mpbMapBrowser.Maps[mapIndex]).Filename;
-			}
 			mpForm.OpenMaps = (HaloMapIO.Map[])mpbMapBrowser.Maps.ToArray(typeof(HaloMapIO.Map));
 			mpForm.ShowDialog(this);
 			// The map changed by the protector is closed, removed, and then loaded again from its

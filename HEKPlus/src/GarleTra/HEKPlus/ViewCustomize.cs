@@ -583,7 +583,7 @@ namespace GarleTra.HEKPlus
 			Assembly asm = Assembly.GetExecutingAssembly();
 			// The resource holds two length-prefixed ASCII strings, the SandBar layout first and
 			// then the SandDock layout. If the resource is missing, the preview is left unchanged.
-			Stream strLayout = asm.GetManifestResourceStream(asm.GetName().Name.ToString() + ".Options.Resources.Layout.cfg");
+			Stream strLayout = asm.GetManifestResourceStream(asm.GetName().Name + ".Options.Resources.Layout.cfg");
 			if(strLayout != null)
 			{
 				// Read sandbar info

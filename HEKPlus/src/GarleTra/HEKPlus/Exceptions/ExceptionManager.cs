@@ -49,7 +49,7 @@ namespace GarleTra.HEKPlus.Exceptions
 			SW.WriteLine("");
 			SW.WriteLine("Date: " + DateTime.Now.Date.ToShortDateString());
 			SW.WriteLine("Assembly Name: " + e.Exception.Source);
-			SW.WriteLine("Product Version: " + Application.ProductVersion.ToString());
+			SW.WriteLine("Product Version: " + Application.ProductVersion);
 			SW.WriteLine("Exception: " + e.Exception.Message);
 			SW.WriteLine("");
 			SW.WriteLine("");

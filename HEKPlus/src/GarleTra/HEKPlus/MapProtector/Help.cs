@@ -43,7 +43,7 @@ namespace GarleTra.HEKPlus.MapProtector
 
 			// Load the help file
 			Assembly a = Assembly.GetExecutingAssembly();
-			richTextBox1.LoadFile(a.GetManifestResourceStream(a.GetName().Name.ToString() +".Resources.help.rtf"),RichTextBoxStreamType.RichText);
+			richTextBox1.LoadFile(a.GetManifestResourceStream(a.GetName().Name +".Resources.help.rtf"),RichTextBoxStreamType.RichText);
 		}
 
 		/// <summary>

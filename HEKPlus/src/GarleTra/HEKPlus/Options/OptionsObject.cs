@@ -51,14 +51,13 @@ namespace GarleTra.HEKPlus.Options
 			{
 				// The type checks use exact matches, so a subclass of one of these renderers falls
 				// through to HEKPlus.
-				RendererBase r = renderer;
-				if(r.GetType() == typeof(EverettRenderer))
+				if(renderer.GetType() == typeof(EverettRenderer))
 					return OptionsObjectRenderer.Everret;
 
-				if(r.GetType() == typeof(Office2003Renderer))
+				if(renderer.GetType() == typeof(Office2003Renderer))
 					return OptionsObjectRenderer.Office2003;
 
-				if(r.GetType() == typeof(WhidbeyRenderer))
+				if(renderer.GetType() == typeof(WhidbeyRenderer))
 					return OptionsObjectRenderer.Whidbey;
 
 				// Any renderer not matched above, including HEKPlusRenderer, reports as HEKPlus.
@@ -72,10 +71,9 @@ namespace GarleTra.HEKPlus.Options
 				if(renderer != GarleTra.HEKPlus.ApplicationSettings.LocalSettings.SandDockRenderer)
 					renderer.Dispose();
 				
-				OptionsObjectRenderer ooR = value;
 				// Each enum value maps to a new renderer instance; a value with no case leaves the
 				// field holding the disposed renderer.
-				switch (ooR)
+				switch (value)
 				{
 					case OptionsObjectRenderer.Everret:
 						renderer = new EverettRenderer();

@@ -42,7 +42,7 @@ namespace GarleTra.HEKPlus.Options
 		{
 			InitializeComponent();
 			rdoMDI.Checked = !(rdoTabbed.Checked = !ApplicationSettings.LocalSettings.SetMDINextStart);
-			chkShowStatus.Checked = ((((int)HEKPlusRegistryKey.GetValue("ShowStatusbar", 1))==1)?true:false);
+			chkShowStatus.Checked = (int)HEKPlusRegistryKey.GetValue("ShowStatusbar", 1) == 1;
 			numMRU.Value = ((int)HEKPlusRegistryKey.GetValue("MRUCount", 4));
 		}
 
